@@ -1,6 +1,5 @@
 using System;
 using ServiceStack.Text;
-using Faturacao.CustomViewModels;
 
 namespace Faturacao
 {

@@ -1,6 +1,5 @@
 using Faturacao.ExternalServices;
 using SisoDb;
-using SisoDb.Dac;
 
 
 namespace Faturacao

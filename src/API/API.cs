@@ -1,8 +1,6 @@
 using Faturacao.DAL;
 using Faturacao.DAL.Migrations;
 using InovarMais.Core;
-using InovarMais.Core.Cloud;
-using InovarMais.Core.Extentions;
 using InovarMais.Core.Shared;
 using SisoDb;
 using System;

@@ -13,7 +13,7 @@ namespace Faturacao.Logs
     using Faturacao.Logs.Models;
     using Faturacao.Services;
 
-    using ServiceStack.Text;
+    using ServiceStack;
 
     using Documento = Faturacao.ExternalServices.Domain.Documento;
 

@@ -1,5 +1,4 @@
 using Faturacao.API.V1;
-using Faturacao.CustomViewModels;
 using Faturacao.ExternalServices;
 using Faturacao.ExternalServices.Domain;
 using Faturacao.ExternalServices.WebServiceFaturacao;

@@ -1,17 +1,13 @@
 using System.Collections.Generic;
 using System.Web;
 
-using StandardInterface.Classes;
 using Faturacao;
-using Faturacao.Configuracao;
 
-using Faturacao.ExternalServices.LibPrimavera30;
 using System.Data.Sql;
 using System.Data.SqlClient;
 
 using Faturacao.API.V2;
 using Faturacao.ExternalServices.Domain;
-using Faturacao.ExternalServices.Primavera.WebService;
 using Faturacao.ExternalServices.WebServiceFaturacao;
 
 namespace Faturacao.Services

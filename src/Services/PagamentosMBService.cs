@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using StandardInterface.Classes;
 using Faturacao;
 using Faturacao.DBASE;
 using System.Data.Sql;
@@ -12,9 +11,7 @@ using Faturacao.API.V2;
 using Faturacao.ExternalServices.WebServiceFaturacao;
 using Faturacao.ExternalServices.Domain;
 using Faturacao.ExternalServices.IFTHENPAY;
-using Faturacao.ExternalServices.Primavera.WebService;
 
-using InovarMais.Configuracao;
 
 namespace Faturacao.Services
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Faturacao;
 using Faturacao.DAL;
 using SisoDb;
-using JalroVel;
 
 namespace Faturacao.API.V1
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GALMELIO.SQLite.Library;
 using Faturacao.DAL;
 using Faturacao.ExternalServices.Domain;
 using Faturacao.ExternalServices.WebServiceFaturacao;

@@ -4,7 +4,6 @@ using System.Linq;
 using Faturacao;
 using Faturacao.DAL;
 using SisoDb;
-using JalroVel;
 
 namespace Faturacao.API.V1
 {

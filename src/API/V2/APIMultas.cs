@@ -1,5 +1,4 @@
 using Faturacao.ExternalServices.Domain;
-using SisoDb.Linq;
 using System.Collections.Generic;
 using System.Linq;
 

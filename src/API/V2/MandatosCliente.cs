@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Faturacao.DAL;
-using GALMELIO.SQLite.Library;
-using SisoDb.Querying;
 using System.Linq;
 
 namespace Faturacao.API.V2

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Faturacao.CustomViewModels;
 
 namespace Faturacao.ExternalServices.Domain
 {

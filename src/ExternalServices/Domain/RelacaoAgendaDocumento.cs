@@ -1,4 +1,3 @@
-using Faturacao.CustomViewModels;
 namespace Faturacao.ExternalServices.Domain
 {
     /// <summary>

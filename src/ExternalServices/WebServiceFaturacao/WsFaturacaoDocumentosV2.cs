@@ -1,10 +1,8 @@
-using Faturacao.Controllers;
 using Faturacao.DBASE;
 using Faturacao.DBASE.Models;
 using Faturacao.ExternalServices.Domain;
 using Faturacao.API.V2;
 using Faturacao.Helpers;
-using Faturacao.Models;
 using Faturacao.Services;
 using Newtonsoft.Json;
 using RestSharp;
@@ -14,7 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using SISOBD = SisoDb;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace Faturacao.ExternalServices.WebServiceFaturacao
@@ -379,7 +376,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             // used by the other JSON document bodies in this class.
             var settings = new JsonSerializerSettings
             {
-                DateFormatHandling = DateFormatHandling.StringFormat
+                DateFormatHandling = DateFormatHandling.IsoDateFormat
             };
 
             var d = JsonConvert.SerializeObject(Doc, settings);
@@ -501,7 +498,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             var settings = new JsonSerializerSettings
             {
-                DateFormatHandling = DateFormatHandling.StringFormat
+                DateFormatHandling = DateFormatHandling.IsoDateFormat
             };
 
             var d = JsonConvert.SerializeObject(Doc, settings);
@@ -558,7 +555,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             var settings = new JsonSerializerSettings
             {
-                DateFormatHandling = DateFormatHandling.StringFormat
+                DateFormatHandling = DateFormatHandling.IsoDateFormat
             };
 
             var d = JsonConvert.SerializeObject(Doc, settings);
@@ -856,7 +853,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             var settings = new JsonSerializerSettings
             {
-                DateFormatHandling = DateFormatHandling.StringFormat
+                DateFormatHandling = DateFormatHandling.IsoDateFormat
             };
 
             var d = JsonConvert.SerializeObject(Doc, settings);
@@ -1026,7 +1023,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             var settings = new JsonSerializerSettings
             {
-                DateFormatHandling = DateFormatHandling.StringFormat
+                DateFormatHandling = DateFormatHandling.IsoDateFormat
             };
 
             var d = JsonConvert.SerializeObject(Doc, settings);

@@ -1,6 +1,5 @@
 using System;
 using SisoDb;
-using SisoDb.Sql2005;
 using ServiceStack.DataAnnotations;
 using ServiceStack.OrmLite;
 

@@ -1,4 +1,3 @@
-using Faturacao.CustomViewModels;
 using ServiceStack.DataAnnotations;
 using ServiceStack.OrmLite;
 using System;
