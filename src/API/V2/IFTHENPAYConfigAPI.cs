@@ -1,0 +1,25 @@
+using Faturacao.ExternalServices.Domain;
+
+namespace Faturacao.API.V2
+{
+    /// <summary>
+    /// Lê a configuração IFTHENPAY (referências Multibanco).
+    /// </summary>
+    public class IFTHENPAYConfigAPI : API
+    {
+        public IFTHENPAYConfigAPI(string identCnn) : base(identCnn)
+        {
+        }
+
+        /// <summary>
+        /// A configuração guardada; null quando não existe
+        /// </summary>
+        public IFTHENPAYConfig Get()
+        {
+            using (var session = DAL.DB.GetSession())
+            {
+                return session.Query<IFTHENPAYConfig>().FirstOrDefault();
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Faturacao.DBASE.Models
+{
+    public class BaseModel
+    {
+    }
+}

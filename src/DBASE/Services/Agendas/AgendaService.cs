@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Faturacao.DBASE.Models.Agenda;
+using Faturacao.DBASE.Models.Documentos;
+using Faturacao.ExternalServices.Domain;
+using ServiceStack.OrmLite;
+
+namespace Faturacao.DBASE.Services.Agendas
+{
+    /// <summary>
+    /// Leitura das agendas de faturação e das suas linhas; as apagadas (Deleted) ficam de fora.
+    /// </summary>
+    public class AgendaService : BaseService
+    {
+        public List<Agenda> GetAgendasAnoLetivo(int AnoLetivo)
+        {
+            using (var db = DBFactory.Open())
+            {
+                return db.Select<Agenda>(x => x.AnoLetivo == AnoLetivo && !x.Deleted);
+            }
+        }
+
+        public List<LinhaAgenda> GetLinhasAgendas(int IdAgenda)
+        {
+            using (var db = DBFactory.Open())
+            {
+                return db.Select<LinhaAgenda>(x => x.AgendaID == IdAgenda && !x.Deleted);
+            }
+        }
+
+        /// <summary>
+        /// Linhas por agenda; uma agenda sem linhas não tem entrada.
+        /// </summary>
+        public Dictionary<int, List<LinhaAgenda>> GetDicIdAgendaLinhasAgenda(List<int> IdsAgenda)
+        {
+            return GetLinhasAgendas(IdsAgenda).GroupBy(x => x.AgendaID).ToDictionary(x => x.Key, y => y.ToList());
+        }
+
+        /// <summary>
+        /// Planos distintos usados nas linhas destas agendas.
+        /// </summary>
+        public List<int> GetIdsPlanoEmAgendas(List<int> IdsAgenda)
+        {
+            return GetLinhasAgendas(IdsAgenda).Select(x => x.IdPlano).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Verdadeiro quando alguma linha de agenda está atribuída ao responsável.
+        /// </summary>
+        public bool ExisteResponsavelAgendas(int IdResponsavel)
+        {
+            using (var db = DBFactory.Open())
+            {
+                return db.Select<LinhaAgenda>(x => x.IdResponsavel == IdResponsavel && !x.Deleted).Count > 0;
+            }
+        }
+
+        /// <summary>
+        /// Notas de crédito a emitir (Moçambique) para as linhas com NC cuja fatura está anulada ou terminada.
+        /// </summary>
+        public IEnumerable<Documento> GeraNotasCreditoProcessar(AcessoServico DadosAcesso, Dictionary<int, PlanoPagamento> Planos, DateTime DataDoc,
+            Dictionary<string, EstadoDocumento> Cancelados, Dictionary<string, DocumentoDeVenda> Historico, Agenda Agenda, List<LinhaAgenda> Linhas, string Serie)
+        {
+            throw new NotImplementedException();
+        }
+
+        List<LinhaAgenda> GetLinhasAgendas(List<int> IdsAgenda)
+        {
+            using (var db = DBFactory.Open())
+            {
+                return db.Select<LinhaAgenda>(x => IdsAgenda.Contains(x.AgendaID) && !x.Deleted);
+            }
+        }
+    }
+}

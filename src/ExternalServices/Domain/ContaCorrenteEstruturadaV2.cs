@@ -1,0 +1,12 @@
+namespace Faturacao.ExternalServices.Domain
+{
+    /// <summary>
+    /// Current account per customer as the back office's ExtratoCCGeral/v2 gives it.
+    /// </summary>
+    public class ContaCorrenteEstruturadaV2
+    {
+        public ContaCorrenteEstruturadaV2()
+        {
+        }
+    }
+}

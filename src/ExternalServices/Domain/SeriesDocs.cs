@@ -1,0 +1,17 @@
+using System;
+
+namespace Faturacao.ExternalServices.Domain
+{
+    /// <summary>
+    /// A document series of the back office with the period it covers.
+    /// </summary>
+    public class SeriesDocs
+    {
+        public DateTime DataInicial { get; set; }
+        public DateTime DataFinal { get; set; }
+
+        public SeriesDocs()
+        {
+        }
+    }
+}

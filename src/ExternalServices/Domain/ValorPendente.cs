@@ -1,0 +1,14 @@
+namespace Faturacao.ExternalServices.Domain
+{
+    /// <summary>
+    /// Pending value of one document, keyed by its id.
+    /// </summary>
+    public class ValorPendente
+    {
+        public string IdDoc { get; set; }
+
+        public ValorPendente()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Faturacao.Logs.Models
+{
+    public class EmissaoDocumento : Documento
+    {
+        public override string GetDescricaoParaLog()
+        {
+            return "Emissão do documento " + IdentificacaoDoc();
+        }
+    }
+}
