@@ -1,3 +1,5 @@
+using System;
+
 namespace Faturacao
 {
     /// <summary>
@@ -13,6 +15,7 @@ namespace Faturacao
         public string EstadoEnvio { get; set; }
         public string TipoCobranca { get; set; }
         public bool AutorizacaoAtiva { get; set; }
+        public DateTime DataAutorizacao { get; set; }
 
         public Mandatos()
         {

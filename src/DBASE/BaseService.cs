@@ -77,6 +77,7 @@ namespace Faturacao.DBASE
 					return;
 							
 				InovarMais.Core.SQL.SetConnectionString(BdItem.GestaoFaturacao, identCnn);
+				InovarMais.Core.SQL.SetConnectionString(BdItem.FaturacaoDB, identCnn);
 				DBFactory = new OrmLiteConnectionFactory(InovarMais.Core.SQL.GetConnectionString(BdItem.GestaoFaturacao), SqlServerDialect.Provider);
 
 				initialized = true;

@@ -519,7 +519,7 @@ namespace Faturacao.Services
                 // but its name and NIF still go into Obs.
                 if (!DcResponsaveis.ContainsKey(Linha.IdResponsavel))
                 {
-                    _cliente = DadosClienteAluno;
+                    _cliente = DadosClienteAluno.Clone();
                 }
                 else
                 {
@@ -559,7 +559,7 @@ namespace Faturacao.Services
                     }
                     else
                     {
-                        _cliente = DadosClienteAluno;
+                        _cliente = DadosClienteAluno.Clone();
                     }
 
                     _cliente.IdResponsavel = Responsavel.Id;
@@ -691,7 +691,7 @@ namespace Faturacao.Services
 
                 if (!DcResponsaveis.ContainsKey(Linha.IdResponsavel))
                 {
-                    _cliente = DadosClienteAluno;
+                    _cliente = DadosClienteAluno.Clone();
                 }
                 else
                 {
@@ -735,7 +735,7 @@ namespace Faturacao.Services
                     }
                     else
                     {
-                        _cliente = DadosClienteAluno;
+                        _cliente = DadosClienteAluno.Clone();
                     }
                     _cliente.IdResponsavel = Responsavel.Id;
                 }

@@ -74,11 +74,10 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             request.RequestFormat = DataFormat.Json;
             request.AddBody(familia);
             IRestResponse<ServerRequest<Faturacao.ExternalServices.Domain.Familias>> response = client.Execute<ServerRequest<Faturacao.ExternalServices.Domain.Familias>>(request);
-            // This branch does not return, so a non-OK status message is overwritten below, either
-            // by the deserialized message or by the generic error text.
             if (response.StatusCode != HttpStatusCode.OK)
             {
                 Msg = response.StatusDescription;
+                return;
             }
 
             // Data is null whenever the body could not be deserialized into ServerRequest,
@@ -134,11 +133,10 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             request.RequestFormat = DataFormat.Json;
             request.AddBody(subfamilia);
             IRestResponse<ServerRequest<SubFamilias>> response = client.Execute<ServerRequest<SubFamilias>>(request);
-            // As in SaveFamilias, the status description set here survives only if nothing below
-            // assigns Msg again, and both later paths do.
             if (response.StatusCode != HttpStatusCode.OK)
             {
                 Msg = response.StatusDescription;
+                return;
             }
 
             if (response.Data == null)

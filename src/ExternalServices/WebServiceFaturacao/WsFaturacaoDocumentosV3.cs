@@ -428,9 +428,9 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
                 WsService wsService = new WsService(DadosAcesso, "api/Primavera/Documentosv4/Imprimir/Recibos");
                 var response = wsService.POST_DadosV1<List<DadosDocumentoImpresso>>(PrmtImp);
-                // A null response aborts the remaining batches; results from earlier batches are
+                // A failed call aborts the remaining batches; results from earlier batches are
                 // kept.
-                if (response == null)
+                if (!response.Success)
                 {
                     MsgErro = "Erro ao Processar Pedido";
                     break;

@@ -57,12 +57,50 @@ namespace Faturacao.DBASE.Services.Agendas
         }
 
         /// <summary>
-        /// Notas de crédito a emitir (Moçambique) para as linhas com NC cuja fatura está anulada ou terminada.
+        /// Notas de crédito a emitir (Moçambique) para as linhas com NC, ainda sem nota, cuja fatura está anulada ou terminada.
+        /// Uma nota por fatura e série (a do plano para NC, senão Serie), ao cliente da fatura, com o ValorNC de cada linha.
         /// </summary>
         public IEnumerable<Documento> GeraNotasCreditoProcessar(AcessoServico DadosAcesso, Dictionary<int, PlanoPagamento> Planos, DateTime DataDoc,
             Dictionary<string, EstadoDocumento> Cancelados, Dictionary<string, DocumentoDeVenda> Historico, Agenda Agenda, List<LinhaAgenda> Linhas, string Serie)
         {
-            throw new NotImplementedException();
+            var TipoNC = Faturacao.Helpers.Utils.GetEnumDescription(Faturacao.ExternalServices.TipoDocumento.NotaDeCredito);
+            var Documentos = new List<Documento>();
+
+            foreach (var Linha in Linhas.FindAll(x => x.NC && string.IsNullOrWhiteSpace(x.IdDocNC) && !string.IsNullOrWhiteSpace(x.IDdoc)))
+            {
+                if (!Cancelados.ContainsKey(Linha.IDdoc) || !Historico.ContainsKey(Linha.IDdoc))
+                {
+                    continue;
+                }
+
+                var Fatura = Historico[Linha.IDdoc];
+                var SerieNC = Planos.ContainsKey(Linha.IdPlano) ? Planos[Linha.IdPlano].EscolheSeriePlano(TipoNC, Serie) : Serie;
+                var Doc = Documentos.Find(x => x.NumDocOriginal == Fatura.GetDescricaoDoc() && x.Serie == SerieNC);
+
+                if (Doc == null)
+                {
+                    var Cliente = new DadosCliente() { CodEntidade = Fatura.CodEntidade, Nome = Fatura.NomeEntidade, Nif = Fatura.NIFEntidade, IdAluno = Agenda.IdAluno, IdResponsavel = Linha.IdResponsavel };
+                    Doc = new Documento(Cliente, new List<LinhasDocumento>());
+                    Doc.TipoDocumento = TipoNC;
+                    Doc.Serie = SerieNC;
+                    Doc.DataDoc = DataDoc;
+                    Doc.DataVencimento = DataDoc;
+                    Doc.RefIdAgenda = Agenda.ID;
+                    Doc.RefIdResponsavel = Linha.IdResponsavel;
+                    Doc.AnoEconomico = Agenda.AnoLetivo.ToString();
+                    Doc.NumDocOriginal = Fatura.GetDescricaoDoc();
+                    Documentos.Add(Doc);
+                }
+
+                var LinhaDoc = Linha.ConvertLinhaDocumento(Linha.Referencia);
+                LinhaDoc.Valor = Math.Abs(Linha.ValorNC);
+                LinhaDoc.PrecoUnitario = LinhaDoc.Valor;
+                LinhaDoc.Quantidade = 1;
+                Doc.LinhasDoc.Add(LinhaDoc);
+                Doc.TotalDocumento = Doc.LinhasDoc.Sum(x => x.Valor);
+            }
+
+            return Documentos;
         }
 
         List<LinhaAgenda> GetLinhasAgendas(List<int> IdsAgenda)
