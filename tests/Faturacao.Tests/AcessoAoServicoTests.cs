@@ -27,5 +27,25 @@ namespace Faturacao.Tests
             Assert.Equal(TipoDocumento.RecebimentoClientes2, api.GetTipoDocumentoPeloTipo("REC"));
             Assert.Throws<ArgumentException>(() => api.GetTipoDocumentoPeloTipo("XYZ"));
         }
+
+        [Fact]
+        public void TipoJaConfiguradoPelaEscolaNaoELevadoPeloPorDefeito()
+        {
+            Ambiente.Acesso("", a =>
+            {
+                a.TipoDocs.Add(new ConfigTipoDoc("FA", "FT", "Fatura", "A"));
+                a.AssuntoContaCorrente = "Extrato";
+            });
+            var api = new AcessoAoServico(Ambiente.Cnn);
+            api.Reindexar();
+
+            var tipos = api.GetConfiguracaoTipoDocs(1);
+            Assert.Equal(13, tipos.Count);
+            Assert.Single(tipos, x => x.CodTipoDoc == "FA");
+            Assert.Equal("FT", api.GetTipoDocumentoPeloCodigo("FA"));
+            Assert.Equal("", api.GetTipoDocumentoPeloCodigo("XX"));
+            Assert.Equal(TipoDocumento.Fatura, api.GetTipoDocumentoPeloTipo("FT"));
+            Assert.Equal("Extrato", api.Get(1).AssuntoContaCorrente);
+        }
     }
 }

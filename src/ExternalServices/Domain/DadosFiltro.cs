@@ -10,8 +10,7 @@ namespace Faturacao.ExternalServices.Domain
     {
         public enum DataPesquisa
         {
-            DataDoc,
-            DataVencimento
+            DataDoc
         }
 
         public List<string> Entidades { get; set; }
