@@ -1,3 +1,4 @@
+// Starts the plain stand-in of the back office ERP's REST API (see BackOfficeServer.cs); not the real thing.
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
