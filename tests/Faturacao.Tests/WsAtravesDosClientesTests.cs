@@ -21,11 +21,11 @@ namespace Faturacao.Tests
                 new SeriesDocs { DataInicial = new DateTime(2019, 9, 1), DataFinal = new DateTime(2020, 8, 31) },
                 new SeriesDocs { DataInicial = new DateTime(2020, 9, 1), DataFinal = new DateTime(2021, 8, 31) },
             });
-            bo.Ok("GET", "api/Primavera/Documentosv2/SeriesRecibos/Lista", new[] { new SeriesDocs() });
+            bo.Ok("GET", "api/Primavera/Documentosv2/SeriesRecibos/Lista", new[] { new SeriesDocs { TipoDoc = "RE", Serie = "R24" } });
 
             Assert.Equal(2, api.GetListaSeries().Count);
             Assert.Equal(2020, api.GetListaSeries(2020, 2021).Single().DataInicial.Year);
-            Assert.Single(api.GetListaSeriesRecibos());
+            Assert.Equal("R24", api.GetListaSeriesRecibos().Single().Serie);
         }
 
         [Fact]

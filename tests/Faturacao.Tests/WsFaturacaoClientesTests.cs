@@ -21,7 +21,7 @@ namespace Faturacao.Tests
             bo.Ok("GET", "api/Primavera/Clientes/cf/123456780", new DadosCliente { Nome = "Ana" });
             bo.Ok("POST", "api/Primavera/Clientes/Get/Lista", new[] { new DadosCliente { CodEntidade = "C2" }, new DadosCliente() });
             bo.Ok("GET", "api/Primavera/Clientes", new[] { new DadosCliente { Nif = "1" } });
-            bo.Ok("GET", "api/Primavera/Clientes/simples", new[] { new ClienteSimplificado(), new ClienteSimplificado() });
+            bo.Ok("GET", "api/Primavera/Clientes/simples", new[] { new ClienteSimplificado { Nif = "9" }, new ClienteSimplificado() });
             bo.Ok("GET", "api/Primavera/Clientes/Pendentes/123456780", new[] { new DocumentosPendentes { Pendente = 12.5 } });
             bo.Ok("GET", "api/Primavera/Clientes/PendentesData/2024-03-31", null);
             bo.Responde("DELETE", "api/Primavera/Clientes/123456780", "{\"Success\":true,\"Message\":\"Removido\",\"Dados\":\"\"}");
@@ -31,7 +31,7 @@ namespace Faturacao.Tests
             Assert.Equal("Ana", ws.GetClienteNif("123456780", out msg).Nome);
             Assert.Equal(2, ws.GetClientesListaIds(new List<string> { "C2", "C3" }, out msg).Count);
             Assert.Equal("1", ws.GetListaClientes(out msg).Single().Nif);
-            Assert.Equal(2, ws.GetListaClientesSimples(out msg).Count);
+            Assert.Equal(new[] { "9", null }, ws.GetListaClientesSimples(out msg).Select(x => x.Nif));
             Assert.Equal(12.5, ws.GetPendentesCliente("123456780", out msg).Single().Pendente);
             Assert.Empty(ws.GetPendentes(out msg, new DateTime(2024, 3, 31, 17, 40, 0)));
             Assert.True(ws.RemoveCliente("123456780", out msg));

@@ -74,7 +74,7 @@ namespace Faturacao.Tests
             bo.Responde("POST", R + "Recibos/Anular", "{\"Success\":false,\"Message\":\"Recibo já anulado\",\"Dados\":\"\"}");
             bo.Responde("POST", R + "Documentos/Anula", "{\"Success\":true,\"Message\":\"Anulado\",\"Dados\":\"\"}");
             bo.Responde("POST", R + "Documentos/AnulaNotaLancamento", "{\"Success\":true,\"Message\":\"\",\"Dados\":\"\"}");
-            var recibo = new DocumentoLiquidacao { TipoDocumento = "RE" };
+            var recibo = new DocumentoLiquidacao { TipoDocumento = "RE", IDdoc = "RE7" };
             string msg;
 
             Assert.False(ws.AnularRecibo(recibo, out msg));
@@ -83,7 +83,8 @@ namespace Faturacao.Tests
             Assert.True(ws.AnulaNotaLancamento("NL9", out msg));
 
             var pedidos = bo.Pedidos();
-            Assert.Equal("{\"TipoDocumento\":\"REX\"}", pedidos[0].Body);
+            var anulado = JsonConvert.DeserializeObject<DocumentoLiquidacao>(pedidos[0].Body);
+            Assert.Equal(("REX", "RE7"), (anulado.TipoDocumento, anulado.IDdoc));
             Assert.Equal(("FA9", "NL9"), (pedidos[2].Cabecalho("IdDoc"), pedidos[3].Cabecalho("IdDoc")));
         }
 
@@ -93,7 +94,7 @@ namespace Faturacao.Tests
             using var bo = new BackOfficeTeste();
             var ws = Cliente(bo);
             bo.Ok("POST", R + "Historico", new[] { new DocumentosHistorico { Iddoc = "H1" } });
-            bo.Ok("POST", R + "ExtratoCCGeral/v2", new[] { new ContaCorrenteEstruturadaV2() });
+            bo.Ok("POST", R + "ExtratoCCGeral/v2", new[] { new ContaCorrenteEstruturadaV2 { LinhaCabecalho = new ContaCorrente { Saldo = 80 } } });
             bo.Ok("GET", R + "ExtratoCC", new[] { new ExtratoDocumentosContaCorrente { IdDoc = "E1" } });
             bo.Ok("GET", R + "GetNotasLancamento", new[] { new ExtratoDocumentosContaCorrente { IdDoc = "NL1" } });
             bo.Ok("GET", R + "Dados/FAP/2024/7", new Documento { IDdoc = "D7" });
@@ -105,13 +106,13 @@ namespace Faturacao.Tests
             bo.Ok("GET", R + "TipoDoc", new Dictionary<string, string> { { "D2", "NC" } });
             bo.Ok("POST", R + "verificar", new[] { new DocRequestInfo { TipoDoc = "FAP" }, new DocRequestInfo { TipoDoc = "NCR" } });
             bo.Ok("GET", R + "Agendas/Anoletivo/2024", new[] { new DocumentosHistorico { Iddoc = "AG1" } });
-            bo.Ok("POST", R + "recuperar/AUL/FR", new DocumentoLiquidacao { TipoDocumento = "AULX" });
+            bo.Ok("POST", R + "recuperar/AUL/FR", new DocumentoLiquidacao { TipoDocumento = "AULX", IDdoc = "AUL1" });
             var filtro = new DadosFiltro { Entidades = new List<string> { "C1" } };
             var dia = new DateTime(2024, 3, 5);
             string msg = "";
 
             Assert.Equal("H1", ws.GetDocumentosHistorico(ref msg, filtro).Single().Iddoc);
-            Assert.Single(ws.GetContaCorrente(ref msg, filtro));
+            Assert.Equal(80, ws.GetContaCorrente(ref msg, filtro).Single().LinhaCabecalho.Saldo);
             Assert.Equal("E1", ws.GetExtratoDocumentosContaCorrente("123456780", dia, dia, out msg).Single().IdDoc);
             Assert.Equal("NL1", ws.GetNotasLancamento(out msg).Single().IdDoc);
             Assert.Equal("FA", ws.GetDadosDocumento("FA", "2024", 7, out msg).TipoDocumento);
@@ -123,7 +124,7 @@ namespace Faturacao.Tests
             Assert.Equal("NC", ws.GetDcIdDocTipoDOC(out msg)["D2"]);
             Assert.Equal(new[] { "FA", "NC" }, ws.VerificarPedidos(new List<GuidPedidos> { new GuidPedidos { DocGuid = "G1" } }, true).Select(x => x.TipoDoc));
             Assert.Equal("AG1", ws.GetListaDocumentosAgendas(ref msg, 2024).Single().Iddoc);
-            Assert.Equal("AULX", ws.RecuperaAUL_FaturaRecibo(new DocumentoLiquidacao(), out msg).TipoDocumento);
+            Assert.Equal("AUL1", ws.RecuperaAUL_FaturaRecibo(new DocumentoLiquidacao(), out msg).IDdoc);
 
             var pedidos = bo.Pedidos();
             Assert.Equal("?NIF=123456780", pedidos[2].Query);
@@ -141,8 +142,8 @@ namespace Faturacao.Tests
             bo.Ok("GET", R + "LinhasLiquidacoes", new[] { new LinhasLiquidacao { IdLinha = "L1" } });
             bo.Ok("GET", R + "LinhasLiquidacoes/entidade/C1", new[] { new LinhasLiquidacao { IdLinha = "L2" } });
             bo.Ok("GET", R + "Recibos/LinhasSemValores", new[] { new LinhasLiq(), new LinhasLiq() });
-            bo.Ok("POST", R + "DataUtltimodocumentoPorSerie/FR", new[] { new DataUltimoDocumento() });
-            bo.Ok("POST", R + "GetValorPendente", new[] { new ValorPendente { IdDoc = "VP1" } });
+            bo.Ok("POST", R + "DataUtltimodocumentoPorSerie/FR", new[] { new DataUltimoDocumento { Serie = "2024", DataDoc = new DateTime(2024, 3, 5) } });
+            bo.Ok("POST", R + "GetValorPendente", new[] { new ValorPendente { IdDoc = "VP1", Pendente = 12.5 } });
             var dia = new DateTime(2024, 3, 5);
             string msg = "";
 
@@ -151,8 +152,8 @@ namespace Faturacao.Tests
             Assert.Equal("L1", ws.GetLinhasLiquidacoes(ref msg).Single().IdLinha);
             Assert.Equal("L2", ws.GetLinhasLiquidacoes(ref msg, "C1").Single().IdLinha);
             Assert.Equal(2, ws.GetLinhasRecibosSemValores(dia, dia, out msg).Count);
-            Assert.Single(ws.DaUltimaDataDocumento(out msg, new List<DocSerie> { new DocSerie { Serie = "2024" } }, TipoDocumento.FaturaRecibo));
-            Assert.Equal("VP1", ws.ValorPendente(new List<string> { "VP1", "VP1" }, false, out msg).Single().IdDoc);
+            Assert.Equal(dia, ws.DaUltimaDataDocumento(out msg, new List<DocSerie> { new DocSerie { Serie = "2024" } }, TipoDocumento.FaturaRecibo).Single().DataDoc);
+            Assert.Equal(("VP1", 12.5), ws.ValorPendente(new List<string> { "VP1", "VP1" }, false, out msg).Select(x => (x.IdDoc, x.Pendente)).Single());
             // Known now: answered from the cache, without asking the back office.
             Assert.Equal("VP1", ws.ValorPendente(new List<string> { "VP1" }, false, out msg).Single().IdDoc);
 
@@ -176,7 +177,7 @@ namespace Faturacao.Tests
             bo.Ok("GET", R + "CAE", new[] { "85310" });
             bo.Ok("GET", R + "SAFT/DocumentoExportado/D1", true);
             bo.Ok("GET", "api/Primavera/Documentosv4/Vendas/TipoAutoLiquidacao/FR", "AULX");
-            var serie = new SeriesDocs { DataInicial = new DateTime(2024, 1, 1) };
+            var serie = new SeriesDocs { TipoDoc = "FA", Serie = "2024", DataInicial = new DateTime(2024, 1, 1) };
             string msg = "";
 
             Assert.Single(ws.GetSeriesTipoDOC(out msg));
@@ -189,7 +190,7 @@ namespace Faturacao.Tests
             Assert.Equal("85310", ws.GetCAE(out msg).Single());
             Assert.True(ws.DocumentoExportadoSAFT("D1").Dados);
             Assert.Equal("AULX", ws.DataTipoDocumentoAUL("FR").Dados);
-            Assert.Equal(2024, ws.GravaSerieDocumentoVenda(out msg, serie).DataInicial.Year);
+            Assert.Equal("2024", ws.GravaSerieDocumentoVenda(out msg, serie).Serie);
             Assert.Equal(2024, ws.GravaSerieDocumentoRecibo(out msg, serie).DataInicial.Year);
             Assert.Equal(2024, ws.GravaSerieDocumentoPendente(out msg, serie).DataInicial.Year);
             Assert.EndsWith("/SeriesPendentes/gravar", bo.Pedidos().Last().Route);

@@ -19,7 +19,7 @@ namespace Faturacao.Tests
             bo.Ok("GET", "api/Primavera/Mapasv2/DocumentosCC/Emitidos/2024", new[] { 4 });
             bo.Ok("GET", "api/Primavera/Mapasv2/Empresa", "Escola Teste");
             bo.Ok("GET", "api/Primavera/Mapasv2/Receitas", new[] { new EstatReceitas { ValorRecebido = 40 } });
-            bo.Ok("GET", "api/Primavera/Mapasv2/MapaIVA", new[] { new MapaIva(), new MapaIva() });
+            bo.Ok("GET", "api/Primavera/Mapasv2/MapaIVA", new[] { new MapaIva { CodIva = "23", Incidencia = 20, ValorIva = 4.6 }, new MapaIva() });
             var di = new DateTime(2024, 3, 5, 17, 40, 0);
             string msg = "";
 
@@ -29,7 +29,7 @@ namespace Faturacao.Tests
             Assert.Equal(new byte[] { 4 }, ws.ImprimirDocumentosEmitidosContaCorrente(2024, "123456780", di, di));
             Assert.Equal("Escola Teste", ws.GetNomeEmpresaFaturacao());
             Assert.Equal(40, ws.GetEstatisticaReceitas(2024, 3, ref msg).Single().ValorRecebido);
-            Assert.Equal(2, ws.GetListaMapaIva(di, di).Count);
+            Assert.Equal(new[] { 4.6, 0 }, ws.GetListaMapaIva(di, di).Select(x => x.ValorIva));
 
             var pedidos = bo.Pedidos();
             Assert.Equal("?mesinicial=1&mesfinal=6&map=2&tipoft=FAP&tipofr=FR&tipoNC=NC&ia=True", pedidos[0].Query);

@@ -5,6 +5,10 @@ namespace Faturacao.ExternalServices.Domain
     /// </summary>
     public class ClienteSimplificado
     {
+        public string CodEntidade { get; set; }
+        public string Nome { get; set; }
+        public string Nif { get; set; }
+
         public ClienteSimplificado()
         {
         }

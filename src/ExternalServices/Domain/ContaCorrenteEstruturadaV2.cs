@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Faturacao.ExternalServices.Domain
 {
     /// <summary>
@@ -5,6 +7,9 @@ namespace Faturacao.ExternalServices.Domain
     /// </summary>
     public class ContaCorrenteEstruturadaV2
     {
+        public ContaCorrente LinhaCabecalho { get; set; }
+        public List<ContaCorrente> LinhasDetalhe { get; set; }
+
         public ContaCorrenteEstruturadaV2()
         {
         }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Faturacao.ExternalServices.Domain
 {
     /// <summary>
@@ -5,6 +7,10 @@ namespace Faturacao.ExternalServices.Domain
     /// </summary>
     public class DataUltimoDocumento
     {
+        public string TipoDoc { get; set; }
+        public string Serie { get; set; }
+        public DateTime DataDoc { get; set; }
+
         public DataUltimoDocumento()
         {
         }

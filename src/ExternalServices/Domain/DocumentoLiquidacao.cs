@@ -1,3 +1,5 @@
+using System;
+
 namespace Faturacao.ExternalServices.Domain
 {
     /// <summary>
@@ -6,6 +8,11 @@ namespace Faturacao.ExternalServices.Domain
     public class DocumentoLiquidacao
     {
         public string TipoDocumento { get; set; }
+        public string IDdoc { get; set; }
+        public string Serie { get; set; }
+        public int Numero { get; set; }
+        public DateTime DataDoc { get; set; }
+        public double TotalDocumento { get; set; }
 
         public DocumentoLiquidacao()
         {

@@ -5,6 +5,11 @@ namespace Faturacao.ExternalServices.Domain
     /// </summary>
     public class InfoDocGerado
     {
+        public string IDdoc { get; set; }
+        public string TipoDocumento { get; set; }
+        public string Serie { get; set; }
+        public int Numero { get; set; }
+
         public InfoDocGerado()
         {
         }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Faturacao.ExternalServices.Domain
 {
     /// <summary>
@@ -5,6 +7,11 @@ namespace Faturacao.ExternalServices.Domain
     /// </summary>
     public class MapaIva
     {
+        public String CodIva { get; set; }
+        public Double Taxa { get; set; }
+        public Double Incidencia { get; set; }
+        public Double ValorIva { get; set; }
+
         public MapaIva()
         {
         }

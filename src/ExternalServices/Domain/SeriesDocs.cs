@@ -7,6 +7,8 @@ namespace Faturacao.ExternalServices.Domain
     /// </summary>
     public class SeriesDocs
     {
+        public string TipoDoc { get; set; }
+        public string Serie { get; set; }
         public DateTime DataInicial { get; set; }
         public DateTime DataFinal { get; set; }
 

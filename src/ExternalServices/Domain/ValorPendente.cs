@@ -6,6 +6,7 @@ namespace Faturacao.ExternalServices.Domain
     public class ValorPendente
     {
         public string IdDoc { get; set; }
+        public double Pendente { get; set; }
 
         public ValorPendente()
         {

@@ -372,7 +372,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             request.RequestFormat = DataFormat.Json;
 
-            // Dates are serialized with the string format handling set here. The same setting is
+            // Dates are serialized in the ISO date format set here. The same setting is
             // used by the other JSON document bodies in this class.
             var settings = new JsonSerializerSettings
             {
