@@ -231,9 +231,7 @@ namespace Faturacao.Services
         /// </summary>
         private Tuple<int, MultaCobrar> GetMulta(DateTime dataDoc, List<Multa> confMultas)
         {
-            // Uses the current time, so any part of a day counts as a whole day: due yesterday at
-            // midnight, now 10:00, gives 2.
-            int dias = (int)Math.Ceiling((DateTime.Now - dataDoc).TotalDays);
+            int dias = (int)Math.Ceiling((DateTime.Now.Date - dataDoc).TotalDays);
             // Bounds are inclusive at both ends; with overlapping ranges the first in list order
             // wins.
             var Taxa = confMultas.FirstOrDefault(x => dias >= x.DiaDe && dias <= x.DiaAte);

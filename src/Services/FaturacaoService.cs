@@ -1270,21 +1270,22 @@ namespace Faturacao.Services
             var lstUsersDocs = new List<EmissaoFaturaRecibo>();
             var lstPendentes = new List<EmissaoPendente>();
 
-            // "0" means all users. Any other id keeps only documents that user emitted. Pending
-            // RAD emissions are loaded only when a RAD document is present in the period.
+            // "0" means all users. Any other id keeps only documents that user emitted, in an
+            // emission record or a pending emission. Pending RAD emissions are loaded only when a
+            // RAD document is present in the period.
             if (IdUtilizador != "0")
             {
                 var ListaDocsUser = twRegistos.GetEmissaoFaturaRecibo(IdUtilizador);
-
-                var idsDocsUser = ListaDocsUser.Select(x => x.IDDoc);
-
-                FAC = FAC.Where(x => idsDocsUser.Contains(x.IdDoc)).ToList();
 
                 lstUsersDocs = ListaDocsUser.ToList();
                 if (ExisteDocumentoRAD)
                 {
                     lstPendentes = twRegistos.GetEmissaoPendentes(IdUtilizador).ToList();
                 }
+
+                var idsDocsUser = ListaDocsUser.Select(x => x.IDDoc).Concat(lstPendentes.Select(x => x.IDDoc));
+
+                FAC = FAC.Where(x => idsDocsUser.Contains(x.IdDoc)).ToList();
             }
             else
             {

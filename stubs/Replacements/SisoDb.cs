@@ -111,7 +111,7 @@ namespace SisoDb
         }
 
         /// <summary>
-        /// Com Id 0 o SQLite atribui o seguinte (max + 1), que é posto no objeto antes de gravar o JSON.
+        /// Com Id 0 o SQLite atribui um id nunca usado (AUTOINCREMENT: um id apagado não volta), que é posto no objeto antes de gravar o JSON.
         /// </summary>
         public void Insert<T>(T item) where T : class
         {
@@ -166,7 +166,7 @@ namespace SisoDb
         {
             var tabela = typeof(T).Name;
             var criar = Ligacao.CreateCommand();
-            criar.CommandText = string.Format("CREATE TABLE IF NOT EXISTS \"{0}\" (Id INTEGER PRIMARY KEY, Json TEXT)", tabela);
+            criar.CommandText = string.Format("CREATE TABLE IF NOT EXISTS \"{0}\" (Id INTEGER PRIMARY KEY AUTOINCREMENT, Json TEXT)", tabela);
             criar.ExecuteNonQuery();
 
             var cmd = Ligacao.CreateCommand();

@@ -106,21 +106,24 @@ namespace Faturacao.Tests
                     new { IdDoc = c, TipoDoc = "RE", Total = -20.0, Nif = "X", ModoPag = "NU", DataDoc = Dia },
                     new { IdDoc = "d" + u, TipoDoc = "RE", Total = -5.0, Nif = "X", ModoPag = "", DataDoc = Dia },
                     new { IdDoc = "e" + u, TipoDoc = "FA", Total = 70.0, Nif = "X", ModoPag = "NU", DataDoc = Dia },
-                    new { IdDoc = "f" + u, TipoDoc = "RE", Total = -8.0, Nif = "X", ModoPag = "NU", DataDoc = Dia.AddDays(40) } });
+                    new { IdDoc = "f" + u, TipoDoc = "RE", Total = -8.0, Nif = "X", ModoPag = "NU", DataDoc = Dia.AddDays(40) },
+                    new { IdDoc = "g" + u, TipoDoc = "RAD", Total = -7.0, Nif = "Y", ModoPag = "NU", DataDoc = Dia } });
                 bo.Ok("GET", Rota + "ModosPagamento", new[] { new ModosPagamento { CodMov = "NU", Desc = "Numerário" } });
                 var Logs = new LogsService();
                 foreach (var Emitido in new[] { a + " 1" + u, b + " 1" + u, c + " 2" + u })
                 {
                     Logs.GravaLogEmissaoFaturaRecibo(new Documento { IDdoc = Emitido.Split(' ')[0] }, Emitido.Split(' ')[1], "teste", "teste");
                 }
+                // The RAD is logged only as a pending emission of user 1.
+                Logs.GravaLogEmissaoDocumentoPend(new Documento { IDdoc = "g" + u }, "1" + u, "teste", "teste");
                 var sv = new FaturacaoService();
 
                 var Todos = sv.GetMapaRecebimentosModoPagamento(Ambiente.Cnn, Dia.AddHours(12), Dia.AddDays(1), "0");
                 var DoUtilizador = sv.GetMapaRecebimentosModoPagamento(Ambiente.Cnn, Dia, Dia, "1" + u);
 
-                Assert.Equal(new[] { "Numerário|1" + u + "|130", "Numerário|2" + u + "|20", "Recebimento sem modo definido||5" }.OrderBy(x => x),
+                Assert.Equal(new[] { "Numerário|1" + u + "|130", "Numerário|2" + u + "|20", "Numerário|1" + u + "|7", "Recebimento sem modo definido||5" }.OrderBy(x => x),
                     Todos.Select(x => x.ModoPag + "|" + x.IdUtilizador + "|" + x.Total).OrderBy(x => x));
-                Assert.Equal("Numerário|130|" + Dia, DoUtilizador.Single().ModoPag + "|" + DoUtilizador.Single().Total + "|" + DoUtilizador.Single().DataDoc);
+                Assert.Equal(new[] { "Numerário|130|X|" + Dia, "Numerário|7|Y|" + Dia }, DoUtilizador.Select(x => x.ModoPag + "|" + x.Total + "|" + x.Nif + "|" + x.DataDoc).OrderBy(x => x));
             }
         }
 

@@ -22,15 +22,14 @@ namespace Faturacao.Tests
         }
 
         /// <summary>
-        /// A pending invoice of one article line, due so that the service counts the given days late
-        /// (any part of today counts as a whole day).
+        /// A pending invoice of one article line, due the given whole days before today.
         /// </summary>
         static DocumentosPendentes Pendente(string idDoc, int diasAtraso, double pendente)
         {
             return new DocumentosPendentes()
             {
                 IdDoc = idDoc, TipoDoc = "FA", Documento = "FA A/" + idDoc, Nif = "233333333", NomeCliente = "Rui",
-                DataVencStr = DateTime.Today.AddDays(1 - diasAtraso).ToString("dd-MM-yyyy"), Total = pendente, Pendente = pendente,
+                DataVencStr = DateTime.Today.AddDays(-diasAtraso).ToString("dd-MM-yyyy"), Total = pendente, Pendente = pendente,
                 LinhasPendentes = new List<LinhaPendentes>() { new LinhaPendentes() { Referencia = "PR0001", TotalLinha = pendente } }
             };
         }
@@ -52,9 +51,10 @@ namespace Faturacao.Tests
         {
             using (var bo = new BackOfficeTeste())
             {
-                Regras(new Multa() { DiaDe = 11, DiaAte = 30, Taxa = 10 });
+                Regras(new Multa() { DiaDe = 1, DiaAte = 10, Taxa = 5 }, new Multa() { DiaDe = 11, DiaAte = 30, Taxa = 10 });
 
-                var doc = Assert.Single(ComMulta(bo, Pendente("mu-1", 15, 1234.56)));
+                // Due today: not late yet, so no fine.
+                var doc = Assert.Single(ComMulta(bo, Pendente("mu-1", 15, 1234.56), Pendente("mu-0", 0, 100)));
 
                 Assert.Equal(15, doc.DiasAtraso);
                 Assert.Equal(1234.56, doc.ValorEmDivida);

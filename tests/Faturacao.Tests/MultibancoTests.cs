@@ -14,12 +14,16 @@ namespace Faturacao.Tests
 {
     public class MultibancoTests
     {
-        static void Config(bool ativo, string entidade = "10000", string subentidade = "001")
+        /// <summary>
+        /// Stores one provider setting, or none when ativo is null.
+        /// </summary>
+        static void Config(bool? ativo, string entidade = "10000", string subentidade = "001")
         {
             using (var db = DAL.DB.GetSession())
             {
                 db.Clear<IFTHENPAYConfig>();
-                db.Insert(new IFTHENPAYConfig() { Ativo = ativo, Enidade = entidade, Subentidade = subentidade, APIKEY = "chave-bo" });
+                if (ativo.HasValue)
+                    db.Insert(new IFTHENPAYConfig() { Ativo = ativo.Value, Enidade = entidade, Subentidade = subentidade, APIKEY = "chave-bo" });
             }
         }
 
@@ -36,6 +40,10 @@ namespace Faturacao.Tests
         [Fact]
         public void GeraReferenciaSoComConfiguracaoAtivaEGuardaAgrupada()
         {
+            Config(null);
+            Gera("mb-sem-config", "1", 1.00m);
+            Assert.Null(Referencia("mb-sem-config"));
+
             Config(false);
             Gera("mb-inativo", "1", 1.00m);
             Assert.Null(Referencia("mb-inativo"));

@@ -40,6 +40,11 @@ namespace Faturacao.Tests
             Assert.Equal("RCUR", api.Get(m1.Id).EstadoEnvio);
             Assert.Equal("", api.Get(m3.Id).EstadoEnvio);
 
+            // Ids are never reused: after the newest mandate is deleted, the next one gets a new number.
+            api.Delete(m3.Id);
+            var m4 = api.Save(new Mandatos { NIF = "253333333", NomeCliente = "Eva", TipoCobranca = "RCUR" });
+            Assert.NotEqual(m3.GetMandatoStr(), m4.GetMandatoStr());
+
             var ficheiros = new FichSEPA(Ambiente.Cnn);
             var novo = ficheiros.Save(new FicheiroSEPA(0, "remessa.xml", new DateTime(2024, 1, 2, 9, 30, 0, 123), "/tmp"));
             Assert.True(novo.Id > 0);

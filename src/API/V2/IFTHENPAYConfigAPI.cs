@@ -12,13 +12,13 @@ namespace Faturacao.API.V2
         }
 
         /// <summary>
-        /// A configuração guardada; null quando não existe
+        /// A configuração guardada; sem nenhuma guardada, uma inativa (não se geram referências)
         /// </summary>
         public IFTHENPAYConfig Get()
         {
             using (var session = DAL.DB.GetSession())
             {
-                return session.Query<IFTHENPAYConfig>().FirstOrDefault();
+                return session.Query<IFTHENPAYConfig>().FirstOrDefault() ?? new IFTHENPAYConfig();
             }
         }
     }
