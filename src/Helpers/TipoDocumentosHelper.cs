@@ -33,21 +33,23 @@ namespace Faturacao.Helpers
             if (String.IsNullOrEmpty(IdDoc))
                 return TipoPorDefeito;
 
-            // The null check is outside the lock; GetDcIdDocTipoDocumento checks again inside it.
-            // Adding to the dictionary below is done without the lock.
-            if (DcIdsDocTipoDoc == null)
-                DcIdsDocTipoDoc = GetDcIdDocTipoDocumento(CnnIdent);
+            // The cache is read and filled under the same lock that GetDcIdDocTipoDocumento takes.
+            lock (Semaforo)
+            {
+                if (DcIdsDocTipoDoc == null)
+                    DcIdsDocTipoDoc = GetDcIdDocTipoDocumento(CnnIdent);
 
-            if (!DcIdsDocTipoDoc.ContainsKey(IdDoc))
-            {//Inseri na Lista só os Ids dos Documentos que foram Pesquisados
+                if (!DcIdsDocTipoDoc.ContainsKey(IdDoc))
+                {//Inseri na Lista só os Ids dos Documentos que foram Pesquisados
 
-                //Da um GET Diretamente no IdDoc
-                var r = GetTipoDocumento(IdDoc, TipoPorDefeito, CnnIdent);
-                if (r == "")
-                    r = TipoPorDefeito;
-                DcIdsDocTipoDoc.Add(IdDoc, r);
+                    //Da um GET Diretamente no IdDoc
+                    var r = GetTipoDocumento(IdDoc, TipoPorDefeito, CnnIdent);
+                    if (r == "")
+                        r = TipoPorDefeito;
+                    DcIdsDocTipoDoc.Add(IdDoc, r);
+                }
+                return DcIdsDocTipoDoc[IdDoc];
             }
-            return DcIdsDocTipoDoc[IdDoc];
         }
         /// <summary>
         /// With no access record it returns an empty dictionary without caching it, so the next

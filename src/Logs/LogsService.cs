@@ -146,54 +146,57 @@ namespace Faturacao.Logs
         /// Lista de logs do envio dos emails
         /// </summary>
         private static List<EnvioDeEmail> Envios { get; set; }
+        private static readonly object SemaforoEnvios = new object();
 
         public IEnumerable<EnvioDeEmail> ReadAllEnvioDeEmail()
         {
-            string[] name = { new EnvioDeEmail().GetType().Name, new EnvioDeEmail().GetType().Name };
-            List<LogFat> data = new List<LogFat>();
-            // Envios is static, so this cache is shared by every LogsService instance. The first
-            // call, or any call made while the cache is empty, loads every e-mail log. Later calls
-            // only fetch entries from the newest cached date onward and append them to the list.
-            if (Envios == null || !Envios.Any())
+            lock (SemaforoEnvios)
             {
-                data = new LogDBService().ReadAll(name).ToList();
-                Envios = new List<EnvioDeEmail>();
-            }
-            else
-            {
-                // Data on cached entries always holds the stored CreatedOn, set below, so this
-                // maximum is the creation time of the newest entry already held.
-                DateTime maiorData = Envios.Max(o => o.Data);
-                data = new LogDBService().ReadAll(name, maiorData).ToList();
-            }
-            EnvioDeEmail rst;
-            foreach (var item in data)
-            {
-                rst = item.DataMember.FromJson<EnvioDeEmail>();
-                // The date shown comes from the record's CreatedOn, not from the Data serialized
-                // in the model. This keeps it consistent with the date used above for incremental
-                // reads.
-                rst.Data = item.CreatedOn; 
-                rst.IDUser = item.IDUtilizador;
-                // Null or empty Erro, Estado and Documentos are replaced with empty values. Review
-                // screens then never receive nulls for these fields.
-                if (string.IsNullOrEmpty(rst.Erro))
+                string[] name = { new EnvioDeEmail().GetType().Name, new EnvioDeEmail().GetType().Name };
+                List<LogFat> data = new List<LogFat>();
+                // Envios is static, so this cache is shared by every LogsService instance. The first
+                // call, or any call made while the cache is empty, loads every e-mail log. Later calls
+                // only fetch entries from the newest cached date onward and append them to the list.
+                if (Envios == null || !Envios.Any())
                 {
-                    rst.Erro = "";
+                    data = new LogDBService().ReadAll(name).ToList();
+                    Envios = new List<EnvioDeEmail>();
                 }
-                if (string.IsNullOrEmpty(rst.Estado))
+                else
                 {
-                    rst.Estado = "";
+                    // Data on cached entries always holds the stored CreatedOn, set below, so this
+                    // maximum is the creation time of the newest entry already held.
+                    DateTime maiorData = Envios.Max(o => o.Data);
+                    data = new LogDBService().ReadAll(name, maiorData).ToList();
                 }
-                if (rst.Documentos == null)
+                EnvioDeEmail rst;
+                foreach (var item in data)
                 {
-                    rst.Documentos = new List<EnvioDeEmail.DocsEmail>();
+                    rst = item.DataMember.FromJson<EnvioDeEmail>();
+                    // The date shown comes from the record's CreatedOn, not from the Data serialized
+                    // in the model. This keeps it consistent with the date used above for incremental
+                    // reads.
+                    rst.Data = item.CreatedOn; 
+                    rst.IDUser = item.IDUtilizador;
+                    // Null or empty Erro, Estado and Documentos are replaced with empty values. Review
+                    // screens then never receive nulls for these fields.
+                    if (string.IsNullOrEmpty(rst.Erro))
+                    {
+                        rst.Erro = "";
+                    }
+                    if (string.IsNullOrEmpty(rst.Estado))
+                    {
+                        rst.Estado = "";
+                    }
+                    if (rst.Documentos == null)
+                    {
+                        rst.Documentos = new List<EnvioDeEmail.DocsEmail>();
+                    }
+                    Envios.Add(rst);
                 }
-                Envios.Add(rst);
+                // A copy is returned, so later calls do not change the collection the caller holds.
+                return Envios.ToList();
             }
-            // The shared static list itself is returned, not a copy, so later calls keep adding to
-            // the same collection the caller holds.
-            return Envios;
         }
 
 

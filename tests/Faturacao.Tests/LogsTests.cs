@@ -41,9 +41,15 @@ namespace Faturacao.Tests
             Assert.Equal("FP", logs.GetEmissaoPendentes("9101").Last().TipoDoc);
             Assert.Equal("9101", logs.GetEmissaoPendentes().Last().IDUser);
             Assert.Equal("FR", logs.ReadAll().TakeLast(2).First().TipoDoc);
-            var enviado = logs.ReadAllEnvioDeEmail().Last();
+            var envios = logs.ReadAllEnvioDeEmail();
+            var enviado = envios.Last();
             Assert.Equal("pai@exemplo.pt", enviado.EmailPara);
             Assert.Equal("", enviado.Erro);
+            // A later read does not change the list an earlier caller holds.
+            int lidosAntes = envios.Count();
+            logs.GravaLogEnvioDocumentoEmail(new List<EnvioDeEmail.DocsEmail>(), "mae@exemplo.pt", LogsService.EMAIL_ENVIADO, "211111112", "Mãe", null, "9102", "Email", "");
+            Assert.Equal("mae@exemplo.pt", logs.ReadAllEnvioDeEmail().Last().EmailPara);
+            Assert.Equal(lidosAntes, envios.Count());
 
             var lidos = logs.ReadAll(inicio, fim, Ambiente.Cnn);
             Assert.Equal(new[]

@@ -65,6 +65,11 @@ namespace Faturacao.Tests
             Assert.Equal(new[] { 30.0, 20.0 }, linhas.Select(l => l.ValorRecebido));
             Assert.Equal(2, gravado.Linhas.Count);
             Assert.Equal("[\"GRL1\"]", bo.Pedidos().Single().Body);
+
+            // When the service refuses the lines, no receipt is kept and none is returned.
+            bo.Responde("POST", "api/Primavera/Documentosv4/LinhasLiquidacoes/recibos", "{\"Success\":false,\"Message\":\"Recibo inexistente\",\"Dados\":null}");
+            Assert.Null(svc.GravaReciboLinhas(new Documento { IDdoc = "GRL2", Cliente = new DadosCliente() }, 8102, false, acesso, "ana"));
+            Assert.Empty(svc.GetDocumentosAgenda(8102));
         }
     }
 }

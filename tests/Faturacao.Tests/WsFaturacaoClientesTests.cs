@@ -54,6 +54,11 @@ namespace Faturacao.Tests
             // Without a code of its own the client goes with the code of the student's link.
             ws.GuardarCliente(new DadosCliente { IdAluno = idAluno }, out msg);
             Assert.Equal("CLI7001", JsonConvert.DeserializeObject<DadosCliente>(bo.Pedidos().Last().Body).CodEntidade);
+
+            // A refused save answers 200 with no data: the service's message comes back.
+            bo.Responde("POST", "api/Primavera/Clientes/Novo", "{\"Success\":false,\"Message\":\"NIF inválido\",\"Dados\":null}");
+            Assert.Null(ws.GuardarCliente(new DadosCliente { IdAluno = idAluno, CodEntidade = "" }, out msg));
+            Assert.Equal("NIF inválido", msg);
         }
 
         [Fact]

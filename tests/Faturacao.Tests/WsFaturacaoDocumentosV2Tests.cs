@@ -44,6 +44,11 @@ namespace Faturacao.Tests
             var p = bo.Pedidos().Single();
             Assert.Equal(("AULX", "ana", "FRX"), (p.Cabecalho("tipoaul"), p.Cabecalho("utilizador"), JsonConvert.DeserializeObject<Documento>(p.Body).TipoDocumento));
             Assert.Equal("Erro ao Processar Pedido. Tipo de documento inválido", ws.CriaDocumento(new Documento { TipoDocumento = "XX" }, Ambiente.Cnn, "ana").Message);
+
+            // A refused document keeps the caller's type, so a retry maps it again.
+            bo.Responde("POST", R + "FR", "{\"Success\":false,\"Message\":\"Série fechada\",\"Dados\":null}");
+            Assert.Equal("Série fechada", ws.CriaDocumento(doc, Ambiente.Cnn, "ana").Message);
+            Assert.Equal("FR", doc.TipoDocumento);
         }
 
         [Fact]

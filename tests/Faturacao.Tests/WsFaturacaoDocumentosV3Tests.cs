@@ -67,6 +67,16 @@ namespace Faturacao.Tests
             var impressos = ws.ImprimirDocumentosVendaZip(Onze, false, true, "", Ambiente.Cnn, 1, 0, ref msg);
 
             Assert.Equal(new[] { "FA A/1", "FA A/1" }, impressos.Select(i => i.Doc));
+
+            // With dedicated IBANs a student's document carries the student's own.
+            int IdAluno = Agendas.Novo();
+            string Doc = "Z-" + IdAluno;
+            Agendas.GuardaDoc(Doc, "FA", "FA", 1, Agendas.Guarda(IdAluno).ID);
+            Ambiente.Sql("CREATE TABLE IF NOT EXISTS I_IdentAluno (PK_IdentAluno INTEGER PRIMARY KEY, NumeroProcesso INTEGER)");
+            Ambiente.Sql("INSERT OR REPLACE INTO I_IdentAluno VALUES (" + IdAluno + ", 4242)");
+            ws = new WsFaturacaoDocumentosV3(Ambiente.Acesso(bo.Url, a => { a.UtilizaIBANdedicado = true; a.IBANdedicado = "PT50000201231234567890154"; }));
+            ws.ImprimirDocumentosVendaZip(new List<string> { Doc }, false, true, "PT00", Ambiente.Cnn, 1, 0, ref msg);
+            Assert.Equal("PT50000201231234567424263", JsonConvert.DeserializeObject<List<ParametroImpressao>>(bo.Pedidos().Last().Body).Single().IBAN);
         }
 
         [Fact]

@@ -184,9 +184,12 @@ namespace Faturacao.API.V2
         /// </summary>
         public Mandatos SetAtivo(int Id)
         {
-            // Throws NullReferenceException on Man.NIF when no mandate has this Id; nothing here
-            // checks for that.
+            // With no mandate of this Id nothing changes and null is returned.
             Mandatos Man = Get(Id);
+            if (Man == null)
+            {
+                return null;
+            }
             List<Mandatos> ListaMan = GetNIF(Man.NIF);
             // The list from GetNIF includes the mandate being activated, so it is saved once as
             // inactive and then saved again as active below. Until that last Save no mandate for

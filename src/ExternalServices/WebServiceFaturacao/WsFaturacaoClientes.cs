@@ -150,7 +150,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             // The local link follows the code the service returns, because the service may assign
             // a different code than the one sent. Without this step the student would stay linked
             // to the old code.
-            if (alunoCliente != null && alunoCliente.IdAluno > 0 && alunoCliente.Codigo != Response.Data.Dados.CodEntidade)
+            if (alunoCliente != null && alunoCliente.IdAluno > 0 && Response.Data.Dados != null && alunoCliente.Codigo != Response.Data.Dados.CodEntidade)
             {
                 clienteSvc.AtualizaCodigoClienteAluno(alunoCliente.IdAluno, Response.Data.Dados.CodEntidade, "GuardarCliente()");
             }

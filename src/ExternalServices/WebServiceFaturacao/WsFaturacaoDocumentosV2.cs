@@ -356,7 +356,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             }
 
             // Doc is mutated so the serialized body carries the server code. It is restored
-            // further down, but only on the success path.
+            // as soon as the body is serialized.
             Doc.TipoDocumento = tipoDocFinal;
 
             var client = new RestClient(this.DadosAcesso.WsUrl);
@@ -380,6 +380,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             };
 
             var d = JsonConvert.SerializeObject(Doc, settings);
+            Doc.TipoDocumento = tipoDoc;
             request.AddParameter("application/json", d, ParameterType.RequestBody);
 
             client.Authenticator = new HttpBasicAuthenticator(DadosAcesso.Nif, DadosAcesso.Secret);
@@ -480,7 +481,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             if (string.IsNullOrWhiteSpace(tipoDocFinal))
             {
                 // Fallback: a code listed in TipoDocsCC is accepted and sent unchanged.
-                TipoDocNatureza nat = DadosAcesso.TipoDocsCC.Find(x => x.Documento == Doc.TipoDocumento);
+                TipoDocNatureza nat = DadosAcesso.TipoDocsCC?.Find(x => x.Documento == Doc.TipoDocumento);
                 if (nat == null)
                 {
                     Msg = "Erro ao Processar Pedido. Tipo de documento inválido";
@@ -609,10 +610,13 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             // The pending-value cache is cleared before the request, because a receipt changes the
             // balances of the settled documents.
-            if (DicIdDocValorPendente!=null)
+            lock (SemaforoValorPendente)
             {
-                DicIdDocValorPendente.Clear();
-                DicIdDocValorPendente = null;
+                if (DicIdDocValorPendente!=null)
+                {
+                    DicIdDocValorPendente.Clear();
+                    DicIdDocValorPendente = null;
+                }
             }
 
             var client = new RestClient(this.DadosAcesso.WsUrl);
@@ -1005,10 +1009,13 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 return false;
             }
 
-            if (DicIdDocValorPendente != null)
+            lock (SemaforoValorPendente)
             {
-                DicIdDocValorPendente.Clear();
-                DicIdDocValorPendente = null;
+                if (DicIdDocValorPendente != null)
+                {
+                    DicIdDocValorPendente.Clear();
+                    DicIdDocValorPendente = null;
+                }
             }
 
             Doc.TipoDocumento = tipoDocFinal;
@@ -1062,10 +1069,13 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
         public APIResponse<Documento> EstornarRecibo(DocumentoLiquidacao Doc)
         {
 
-            if (DicIdDocValorPendente != null)
+            lock (SemaforoValorPendente)
             {
-                DicIdDocValorPendente.Clear();
-                DicIdDocValorPendente = null;
+                if (DicIdDocValorPendente != null)
+                {
+                    DicIdDocValorPendente.Clear();
+                    DicIdDocValorPendente = null;
+                }
             }
 
             var uri = "api/Primavera/Documentosv2/Recibos/estornar";
@@ -1088,10 +1098,13 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 return false;
             }
 
-            if (DicIdDocValorPendente != null)
+            lock (SemaforoValorPendente)
             {
-                DicIdDocValorPendente.Clear();
-                DicIdDocValorPendente = null;
+                if (DicIdDocValorPendente != null)
+                {
+                    DicIdDocValorPendente.Clear();
+                    DicIdDocValorPendente = null;
+                }
             }
 
             var client = new RestClient(this.DadosAcesso.WsUrl);
@@ -1693,6 +1706,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
         /// pending balances on the server.
         /// </summary>
         private static Dictionary<string, ValorPendente> DicIdDocValorPendente;
+        private static readonly object SemaforoValorPendente = new object();
         /// <summary>
         /// Returns pending values for the given document ids. Unless ForceReload is set, cached ids
         /// are answered from the static cache, and only the ids not yet cached are sent to the
@@ -1710,14 +1724,17 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             if (!ForceReload)
             {
                 HashSet<string> hIds = new HashSet<string>(Ids);
-                if (DicIdDocValorPendente == null)
-                    DicIdDocValorPendente = new Dictionary<string, ValorPendente>();
+                lock (SemaforoValorPendente)
+                {
+                    if (DicIdDocValorPendente == null)
+                        DicIdDocValorPendente = new Dictionary<string, ValorPendente>();
 
-                // Only ids absent from the cache go to the server. For example, with ids A, B and
-                // C and only B cached, idsFinal is A and C, and lstResult already holds B.
-                idsFinal = Ids.FindAll(IdDoc => !DicIdDocValorPendente.ContainsKey(IdDoc));
+                    // Only ids absent from the cache go to the server. For example, with ids A, B and
+                    // C and only B cached, idsFinal is A and C, and lstResult already holds B.
+                    idsFinal = Ids.FindAll(IdDoc => !DicIdDocValorPendente.ContainsKey(IdDoc));
 
-                lstResult = DicIdDocValorPendente.Where(x => hIds.Contains(x.Key)).Select(y => y.Value).ToList();
+                    lstResult = DicIdDocValorPendente.Where(x => hIds.Contains(x.Key)).Select(y => y.Value).ToList();
+                }
                 // When every id is cached, the method returns without checking access data and
                 // without any network call.
                 if (idsFinal.Count == 0)
@@ -1767,19 +1784,22 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                     final.AddRange(lstResult);
                     // With ForceReload the cache may still be null here. In that case nothing is
                     // stored, and the fresh values are only returned.
-                    if (DicIdDocValorPendente != null)
+                    lock (SemaforoValorPendente)
                     {
-                        foreach (var item in final)
+                        if (DicIdDocValorPendente != null)
                         {
-                            // An existing entry is overwritten, so the cache always keeps the
-                            // latest value seen for an id.
-                            if (!DicIdDocValorPendente.ContainsKey(item.IdDoc))
+                            foreach (var item in final)
                             {
-                                DicIdDocValorPendente.Add(item.IdDoc, item);
-                            }
-                            else
-                            {
-                                DicIdDocValorPendente[item.IdDoc] = item;
+                                // An existing entry is overwritten, so the cache always keeps the
+                                // latest value seen for an id.
+                                if (!DicIdDocValorPendente.ContainsKey(item.IdDoc))
+                                {
+                                    DicIdDocValorPendente.Add(item.IdDoc, item);
+                                }
+                                else
+                                {
+                                    DicIdDocValorPendente[item.IdDoc] = item;
+                                }
                             }
                         }
                     }

@@ -295,6 +295,13 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 				return null;
 			}
 
+			Dictionary<string, string> dicIdDocumento_IBAN = new Dictionary<string, string>();
+			if (DadosAcesso.UtilizaIBANdedicado)
+			{
+				Faturacao.Services.FaturacaoService svcFatura = new Faturacao.Services.FaturacaoService();
+				dicIdDocumento_IBAN = svcFatura.GetDicIdDocumento_IBANDedicado(DadosAcesso, LstIdsDocumento);
+			}
+
 			var client = new RestClient(DadosAcesso.WsUrl);
 			string controller = "api/Primavera/Documentosv4/Imprimir/Vendas/zip";
 
@@ -337,7 +344,12 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 						Enidade = DadosIFTHENPAY.Enidade;
 					}
 
-					PrmtImp.Add (new ParametroImpressao (IdDoc, Enidade, ReferenciaMB, Taxa_Primaria, Taxa_Secundaria, taxaEuroMetical, IdVia, A5, ComLogotipo, IBAN));
+					string IBANDoc = IBAN;
+					if (dicIdDocumento_IBAN.ContainsKey (IdDoc)) {
+						IBANDoc = dicIdDocumento_IBAN [IdDoc];
+					}
+
+					PrmtImp.Add (new ParametroImpressao (IdDoc, Enidade, ReferenciaMB, Taxa_Primaria, Taxa_Secundaria, taxaEuroMetical, IdVia, A5, ComLogotipo, IBANDoc));
 				}
 
 				var request = new RestRequest(controller, Method.POST);

@@ -62,7 +62,7 @@ namespace Faturacao.DBASE.Services.Documentos
 
         /// <summary>
         /// The header is saved first so its generated ID can be stored on each line. If the web
-        /// service call fails afterwards, the header stays saved with fewer or no lines.
+        /// service call fails afterwards, the header is removed again and null is returned.
         /// </summary>
         public ReciboLinhas GravaReciboLinhas(Documento Rec, int IdAgenda ,bool Estorno, AcessoServico DadosAcesso, String Utilizador)
         {
@@ -73,9 +73,13 @@ namespace Faturacao.DBASE.Services.Documentos
             DecLiq.Estorno = Estorno;
             DecLiq = SaveDocumento(DecLiq, Utilizador);
             String Msg = "";
-            // Msg receives the service message but is not checked here; an empty result list saves
-            // a receipt with no lines.
+            // No list, or no lines with a service message, is a failed request.
             List<LinhasLiquidacao> Lst = WsFaturacao.GetLinhasLiquidacoes(ref Msg, new System.Collections.Generic.List<string>() { Rec.IDdoc });
+            if (Lst == null || (Lst.Count == 0 && !String.IsNullOrEmpty(Msg)))
+            {
+                Delete<DocumentoDeLiquidacao>(DecLiq.ID);
+                return null;
+            }
 
             List<LinhaDocumentoDeLiquidacao> LstLinhasLiq = new List<LinhaDocumentoDeLiquidacao>();
             LinhaDocumentoDeLiquidacao LinhaLiq;
