@@ -431,7 +431,6 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                     response.Data.Dados.DocLiquidacao.TipoDocumento = cTipoDoc_AUL;
                 }
             }
-            Doc.TipoDocumento = tipoDoc;
 
             result.Message = response.Data.Message;
             result.Dados = response.Data.Dados;
