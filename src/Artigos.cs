@@ -64,12 +64,11 @@ namespace Faturacao
             return new Artigos(this.Id, this.Descricao, this.Referencia, this.Preco, this.Iva, this.MotivoIsencao, this.Unidade, this.IvaIncluido, this.Familia, this.SubFamilia, this.Anulado, this.CodIva, this.TaxaIva);
         }
         /// <summary>
-        /// Copies an external item into a local one; Preco is cast to double, so a decimal price
-        /// may lose precision.
+        /// Copies an external item into a local one.
         /// </summary>
         public static Artigos Clone(ArtigoExterno Artigo)
         {
-            return new Artigos(Artigo.Id, Artigo.Descricao, Artigo.Referencia, (double)Artigo.Preco, Artigo.Iva, Artigo.MotivoIsencao, Artigo.Unidade, Artigo.IvaIncluido, Artigo.Familia, Artigo.SubFamilia, Artigo.Anulado, Artigo.CodIva, Artigo.TaxaIva);
+            return new Artigos(Artigo.Id, Artigo.Descricao, Artigo.Referencia, Artigo.Preco, Artigo.Iva, Artigo.MotivoIsencao, Artigo.Unidade, Artigo.IvaIncluido, Artigo.Familia, Artigo.SubFamilia, Artigo.Anulado, Artigo.CodIva, Artigo.TaxaIva);
         }
     }
 }
