@@ -41,8 +41,7 @@ namespace Faturacao
         /// </summary>
         public string DescDocumento()
         {
-            string Docu = Utils.GetEnumDescription(TipoDoc);
-            return Docu + " " + Serie + "/" + this.NumDoc.ToString();
+            return Utils.GetEnumDescription(TipoDoc) + " " + Serie + "/" + this.NumDoc.ToString();
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Faturacao.ExternalServices.Domain
         /// </summary>
         public static ContaCorrente ToLinhaContaCorrente(LinhaContaCorrente Linha,string Nome, string NIF)
         { 
-            ContaCorrente itemRC = new ContaCorrente()
+            return new ContaCorrente()
             {
                 Documento = Linha.Documento,
                 DataDoc = Linha.DataDoc,
@@ -41,7 +41,6 @@ namespace Faturacao.ExternalServices.Domain
                 NomeCliente = Nome
                 
             };
-            return itemRC;
         }
     }
 }
