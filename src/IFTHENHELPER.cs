@@ -38,12 +38,12 @@ namespace Faturacao
 
             // The reference is derived from entity, sub-entity, document number and total, so the
             // same inputs give the same reference.
-            Generator.GeneratorResult ps = g.Generate(config.Enidade, config.Subentidade, numeroDoc, totalDoc);
+            Generator.GeneratorResult resultado = g.Generate(config.Enidade, config.Subentidade, numeroDoc, totalDoc);
             ReferenciasDocService serv = new ReferenciasDocService();
-            if (ps.Success)
+            if (resultado.Success)
             {
 
-                string referencia = ps.Result;
+                string referencia = resultado.Result;
                 // Only a 9-character result is grouped as three blocks of three, e.g. 123456789
                 // becomes "123 456 789"; any other length is stored as returned.
                 if (referencia.Length == 9)
@@ -72,8 +72,8 @@ namespace Faturacao
         /// </summary>
         public static void GeraReferenciaMZ(string conIdent, string idDoc, string numeroDoc, decimal totalDoc, DateTime dataDoc, string serieDoc, decimal taxaCambioEuroMetical, string Utilizador)
         {
-            MultasServices config_api = new MultasServices(conIdent);
-            List<Multa> multas = config_api.GetMultas();
+            MultasServices multasService = new MultasServices(conIdent);
+            List<Multa> multas = multasService.GetMultas();
             // Only the penalty whose DiaDe is 11 is used; with none found the rate stays 0 and
             // both stored totals are equal.
             Multa multa = multas.FirstOrDefault(x => x.DiaDe == 11);
