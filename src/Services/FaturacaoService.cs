@@ -2012,16 +2012,16 @@ namespace Faturacao.Services
                 foreach (var Doc in LstDocs)
                 {
 
-                    var Cabecalho = new Faturacao.ExternalServices.Domain.ContaCorrente();
+                    var LinhaDetalhe = new Faturacao.ExternalServices.Domain.ContaCorrente();
 
-                    Cabecalho.NomeCliente = Doc.NomeCliente;
-                    Cabecalho.Numero = Doc.Numero;
-                    Cabecalho.Serie = Doc.Serie;
-                    Cabecalho.Documento = Doc.Documento;
-                    Cabecalho.IdDoc = Doc.IdDoc;
-                    Cabecalho.TipoDoc = Doc.TipoDoc;
-                    Cabecalho.DataDoc = Doc.DataDoc;
-                    Cabecalho.NifCliente = Doc.Nif;
+                    LinhaDetalhe.NomeCliente = Doc.NomeCliente;
+                    LinhaDetalhe.Numero = Doc.Numero;
+                    LinhaDetalhe.Serie = Doc.Serie;
+                    LinhaDetalhe.Documento = Doc.Documento;
+                    LinhaDetalhe.IdDoc = Doc.IdDoc;
+                    LinhaDetalhe.TipoDoc = Doc.TipoDoc;
+                    LinhaDetalhe.DataDoc = Doc.DataDoc;
+                    LinhaDetalhe.NifCliente = Doc.Nif;
 
                     var DebitoLinha = 0m;
                     var CreditoLinha = 0m;
@@ -2047,39 +2047,39 @@ namespace Faturacao.Services
                         SaldoTemporario = SaldoTemporario - CreditoLinha;
                     }
 
-                    Cabecalho.Debito = (double)DebitoLinha;
-                    Cabecalho.Credito = (double)CreditoLinha;
-                    Cabecalho.Saldo = (double)SaldoTemporario;
-                    Cabecalho.Obs = "";
+                    LinhaDetalhe.Debito = (double)DebitoLinha;
+                    LinhaDetalhe.Credito = (double)CreditoLinha;
+                    LinhaDetalhe.Saldo = (double)SaldoTemporario;
+                    LinhaDetalhe.Obs = "";
                     // Obs source depends on type. Current-account movements join the NIF's
                     // pending-line descriptions with "; ". Invoices and notes join document-line
                     // descriptions with new lines. Receipts list the settled documents as "type
                     // serie\number", one per line.
-                    if (Cabecalho.TipoDoc == TipoFACCC || Cabecalho.TipoDoc == TipoRGC)
+                    if (LinhaDetalhe.TipoDoc == TipoFACCC || LinhaDetalhe.TipoDoc == TipoRGC)
                     {
-                        if (dcDocDescricao.ContainsKey(Cabecalho.NifCliente))
+                        if (dcDocDescricao.ContainsKey(LinhaDetalhe.NifCliente))
                         {
-                            var listaDescrP = dcDocDescricao[Cabecalho.NifCliente];
+                            var listaDescrP = dcDocDescricao[LinhaDetalhe.NifCliente];
 
-                            var lstDescricoes = listaDescrP.FindAll(x => x.IdDoc == Cabecalho.IdDoc).Select(y => y.Descricao).ToList();
+                            var lstDescricoes = listaDescrP.FindAll(x => x.IdDoc == LinhaDetalhe.IdDoc).Select(y => y.Descricao).ToList();
 
-                            Cabecalho.Obs = String.Join("; ", lstDescricoes);
+                            LinhaDetalhe.Obs = String.Join("; ", lstDescricoes);
                         }
                     }
-                    else if (Cabecalho.TipoDoc == TipoFAC || Cabecalho.TipoDoc == TipoNC || Cabecalho.TipoDoc == TipoND || Cabecalho.TipoDoc == TipoFacReciboTodos)
+                    else if (LinhaDetalhe.TipoDoc == TipoFAC || LinhaDetalhe.TipoDoc == TipoNC || LinhaDetalhe.TipoDoc == TipoND || LinhaDetalhe.TipoDoc == TipoFacReciboTodos)
                     {
-                        if (dicIdDocLinhasDocumentos.ContainsKey(Cabecalho.IdDoc))
+                        if (dicIdDocLinhasDocumentos.ContainsKey(LinhaDetalhe.IdDoc))
                         {
-                            var listaDescrP = dicIdDocLinhasDocumentos[Cabecalho.IdDoc];
+                            var listaDescrP = dicIdDocLinhasDocumentos[LinhaDetalhe.IdDoc];
 
-                            var lstDescricoes = listaDescrP.FindAll(x => x.IdDoc == Cabecalho.IdDoc).Select(y => y.Descricao).ToList();
+                            var lstDescricoes = listaDescrP.FindAll(x => x.IdDoc == LinhaDetalhe.IdDoc).Select(y => y.Descricao).ToList();
 
-                            Cabecalho.Obs = String.Join(Environment.NewLine, lstDescricoes);
+                            LinhaDetalhe.Obs = String.Join(Environment.NewLine, lstDescricoes);
                         }
                     }
-                    else if (Cabecalho.TipoDoc == TipoRC && dcRecibosSemLinhas.ContainsKey(Cabecalho.IdDoc))
+                    else if (LinhaDetalhe.TipoDoc == TipoRC && dcRecibosSemLinhas.ContainsKey(LinhaDetalhe.IdDoc))
                     {
-                        var lstLinhas = dcRecibosSemLinhas[Cabecalho.IdDoc];
+                        var lstLinhas = dcRecibosSemLinhas[LinhaDetalhe.IdDoc];
                         var Descricao = new StringBuilder();
 
                         foreach (var Linha1 in lstLinhas)
@@ -2091,10 +2091,10 @@ namespace Faturacao.Services
                             Descricao.AppendLine(String.Format("{0} {1}\\{2}", tipoDoc, SerieDoc, NumDoc));
                         }
 
-                        Cabecalho.Obs = Descricao.ToString();
+                        LinhaDetalhe.Obs = Descricao.ToString();
                     }
 
-                    Linha.LinhasDetalhe.Add(Cabecalho);
+                    Linha.LinhasDetalhe.Add(LinhaDetalhe);
                 }
 
                 Resposta.Add(Linha);
