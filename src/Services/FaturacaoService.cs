@@ -2082,11 +2082,11 @@ namespace Faturacao.Services
                         var lstLinhas = dcRecibosSemLinhas[LinhaDetalhe.IdDoc];
                         var Descricao = new StringBuilder();
 
-                        foreach (var Linha1 in lstLinhas)
+                        foreach (var LinhaRecibo in lstLinhas)
                         {
-                            var tipoDoc = Linha1.TipoDocOrig;
-                            var SerieDoc = Linha1.SerieOrig;
-                            var NumDoc = Linha1.NumDocOrig;
+                            var tipoDoc = LinhaRecibo.TipoDocOrig;
+                            var SerieDoc = LinhaRecibo.SerieOrig;
+                            var NumDoc = LinhaRecibo.NumDocOrig;
 
                             Descricao.AppendLine(String.Format("{0} {1}\\{2}", tipoDoc, SerieDoc, NumDoc));
                         }
