@@ -1234,11 +1234,11 @@ namespace Faturacao.Services
 
             var TipoFACRec = Faturacao.Helpers.Utils.GetEnumDescription(Faturacao.ExternalServices.TipoDocumento.FaturaRecibo);
             var TipoRec = Faturacao.Helpers.Utils.GetEnumDescription(Faturacao.ExternalServices.TipoDocumento.Recibo);
-            var TipoRec1 = Faturacao.Helpers.Utils.GetEnumDescription(Faturacao.ExternalServices.TipoDocumento.PagamentoAClientes);
+            var TipoNPC = Faturacao.Helpers.Utils.GetEnumDescription(Faturacao.ExternalServices.TipoDocumento.PagamentoAClientes);
             var TipoRec2 = Faturacao.Helpers.Utils.GetEnumDescription(Faturacao.ExternalServices.TipoDocumento.RecebimentoClientes2);
             var TipoRAD = "RAD";
 
-            var DocsRecebimentos = new List<string>() { TipoFACRec, TipoRec, TipoRec1, TipoRec2, TipoRAD };
+            var DocsRecebimentos = new List<string>() { TipoFACRec, TipoRec, TipoNPC, TipoRec2, TipoRAD };
 
             if (FAC == null)
             {
