@@ -450,9 +450,7 @@ namespace Faturacao.Services
         {
             var svAc = new Faturacao.API.V1.AcessoAoServico(CnnIdent);
             var Ac = svAc.Get(1);
-            var SerieDeposito = GetSeriePorDefeito(Ac, false, tipoDoc);
-
-            return SerieDeposito;
+            return GetSeriePorDefeito(Ac, false, tipoDoc);
         }
 
         /// <summary>
@@ -813,9 +811,7 @@ namespace Faturacao.Services
             }
             var service = new RemessasBanco(CnnIdent);
 
-            var Remessa = service.ProcessaRemBancariaAgendaDocs(Ano, LstFatSEPA, DataCobranca);
-
-            return Remessa;
+            return service.ProcessaRemBancariaAgendaDocs(Ano, LstFatSEPA, DataCobranca);
         }
 
         /// <summary>
@@ -1105,9 +1101,7 @@ namespace Faturacao.Services
 
             var DadosFicheiro = new Faturacao.ExternalServices.Domain.DadosFicheiroBanco(DataAtual, FicheiroSEPA.MsgId, Dados.NomeCredor, pag);
 
-            string strResposta = cepa.GeraFicheiroSEPA_XML(DadosFicheiro);
-
-            return strResposta;
+            return cepa.GeraFicheiroSEPA_XML(DadosFicheiro);
         }
 
         public FicheiroSEPA GerarSepaCobranca(ref RemessaBancaria Remessa, string PhysicalWebPath, string CnnIdent)
