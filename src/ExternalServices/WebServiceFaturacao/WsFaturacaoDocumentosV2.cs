@@ -129,7 +129,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 if (isMZ)
                 {
                     var svcMZ = new ReferenciasDocService();
-                    var contratoMZ = svcMZ.DaInfoReferenciaMBDoDocumento(idDocumento);
+                    var infoReferenciaMZ = svcMZ.DaInfoReferenciaMBDoDocumento(idDocumento);
 
                     // The URI is replaced completely here, dropping the id segment appended above.
                     // The id travels in the body as IDDoc.
@@ -140,14 +140,14 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                     decimal value2 =0;
                     decimal value1 = 0;
                     string referencia1 = "";
-                    if (contratoMZ != null)
+                    if (infoReferenciaMZ != null)
                     {
-                        referencia1 = contratoMZ.ReferenciaGerada; ;
+                        referencia1 = infoReferenciaMZ.ReferenciaGerada; ;
 
-                        if (contratoMZ.ValorTotalReferenciaGerada != null)
-                            value1 = contratoMZ.ValorTotalReferenciaGerada.Value;
-                        if(contratoMZ.ValorTotalReferenciaGeradaAuxUm!=null)
-                            value2 = contratoMZ.ValorTotalReferenciaGeradaAuxUm.Value;
+                        if (infoReferenciaMZ.ValorTotalReferenciaGerada != null)
+                            value1 = infoReferenciaMZ.ValorTotalReferenciaGerada.Value;
+                        if(infoReferenciaMZ.ValorTotalReferenciaGeradaAuxUm!=null)
+                            value2 = infoReferenciaMZ.ValorTotalReferenciaGeradaAuxUm.Value;
                     }
 
                     // Only the first reference slot is filled. referencia2 is always empty on this
@@ -184,11 +184,11 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                     if (ifthenpayConfigMoz != null && ifthenpayConfigMoz.Ativo)
                     {
                         var svc = new ReferenciasDocService();
-                        var contrato = svc.DaReferenciaMBDoDocumento(idDocumento);
+                        var referenciaMB = svc.DaReferenciaMBDoDocumento(idDocumento);
                         // With no reference stored, the plain document route built above is kept.
-                        if (!string.IsNullOrEmpty(contrato))
+                        if (!string.IsNullOrEmpty(referenciaMB))
                         {
-                            uri = "api/Primavera/Documentosv2/ifthenpay/"+ idDocumento+"/"+ ifthenpayConfigMoz.Enidade+"/"+contrato;
+                            uri = "api/Primavera/Documentosv2/ifthenpay/"+ idDocumento+"/"+ ifthenpayConfigMoz.Enidade+"/"+referenciaMB;
                         }
                     }
                 }
@@ -448,11 +448,11 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 // created and is still returned as a success.
                 if (lstTiposDocsReferenciaMB.Contains(tipoDocFinal))
                 {
-                    Documento _contratoBD = result.Dados;
+                    Documento docCriado = result.Dados;
                     if (ISMZ(DadosAcesso.Nif))
-                        IFTHENHELPER.GeraReferenciaMZ(conIdent, _contratoBD.IDdoc, _contratoBD.Numero.ToString(), (decimal)_contratoBD.TotalDocumento, _contratoBD.DataDoc, _contratoBD.Serie, nSaldoAtualCalculado, utilizador);
+                        IFTHENHELPER.GeraReferenciaMZ(conIdent, docCriado.IDdoc, docCriado.Numero.ToString(), (decimal)docCriado.TotalDocumento, docCriado.DataDoc, docCriado.Serie, nSaldoAtualCalculado, utilizador);
                     else
-                        IFTHENHELPER.GeraReferencia(conIdent, _contratoBD.IDdoc, _contratoBD.Numero.ToString(), (decimal)_contratoBD.TotalDocumento, _contratoBD.DataDoc, _contratoBD.Serie, utilizador);
+                        IFTHENHELPER.GeraReferencia(conIdent, docCriado.IDdoc, docCriado.Numero.ToString(), (decimal)docCriado.TotalDocumento, docCriado.DataDoc, docCriado.Serie, utilizador);
                 }
             }
             catch (Exception)
@@ -975,9 +975,9 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                         // A new service instance is created per line. The reference is null or
                         // empty when none was generated.
                         var serv = new ReferenciasDocService();
-                        var contracto=  serv.DaReferenciaMBDoDocumento(iddoc);
+                        var referenciaMB=  serv.DaReferenciaMBDoDocumento(iddoc);
 
-                        item.ReferenciaMB = contracto;
+                        item.ReferenciaMB = referenciaMB;
                        
                     }
                 }
@@ -2040,9 +2040,9 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                         var iddoc = item.Iddoc;
 
                         var serv = new ReferenciasDocService();
-                        var contracto = serv.DaReferenciaMBDoDocumento(iddoc);
+                        var referenciaMB = serv.DaReferenciaMBDoDocumento(iddoc);
 
-                        item.ReferenciaMB = contracto;
+                        item.ReferenciaMB = referenciaMB;
 
                     }
                     return response.Data.Dados;
