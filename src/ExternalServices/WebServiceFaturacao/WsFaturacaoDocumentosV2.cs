@@ -440,7 +440,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             // decided on the caller's code.
             string[] lstTiposDocsReferenciaMB = { cTipoDoc_Fatura, cTipoDoc_FaturaNormal, cTipoDoc_FaturaAdiantamento };
             // Always 0 here. It is passed through to the alternate NIF reference generator.
-            decimal nSaldoAtualCalculado = 0;
+            decimal taxaCambioEuroMetical = 0;
 
             try
             {
@@ -450,7 +450,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 {
                     Documento docCriado = result.Dados;
                     if (ISMZ(DadosAcesso.Nif))
-                        IFTHENHELPER.GeraReferenciaMZ(conIdent, docCriado.IDdoc, docCriado.Numero.ToString(), (decimal)docCriado.TotalDocumento, docCriado.DataDoc, docCriado.Serie, nSaldoAtualCalculado, utilizador);
+                        IFTHENHELPER.GeraReferenciaMZ(conIdent, docCriado.IDdoc, docCriado.Numero.ToString(), (decimal)docCriado.TotalDocumento, docCriado.DataDoc, docCriado.Serie, taxaCambioEuroMetical, utilizador);
                     else
                         IFTHENHELPER.GeraReferencia(conIdent, docCriado.IDdoc, docCriado.Numero.ToString(), (decimal)docCriado.TotalDocumento, docCriado.DataDoc, docCriado.Serie, utilizador);
                 }
