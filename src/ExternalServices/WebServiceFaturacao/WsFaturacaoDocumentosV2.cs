@@ -1081,8 +1081,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
             // This request object is never sent; WsService issues the call.
             var request = new RestRequest(uri, Method.POST);
             WsService _WS = new WsService(DadosAcesso, uri);
-            var res = _WS.POST_DadosV1<Documento>(Doc);
-            return res;
+            return _WS.POST_DadosV1<Documento>(Doc);
         }
 
         /// <summary>
@@ -1530,11 +1529,8 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
         /// </summary>
         public APIResponse<List<LinhaPendentes>> GetLinhasDocumentos(List<string> LstIdsDoc)
         {
-            var result = new APIResponse<List<LinhaPendentes>>();
             WsService _WS = new WsService(DadosAcesso, "api/Primavera/Documentosv2/LinhasDocumentos/idsdoc/");
-            result =_WS.POST_DadosV1<List<LinhaPendentes>>(LstIdsDoc);
-
-            return result;
+            return _WS.POST_DadosV1<List<LinhaPendentes>>(LstIdsDoc);
         }
 
         /// <summary>
@@ -2392,8 +2388,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
           
 
             WsService _WS = new WsService(DadosAcesso, "api/Primavera/Documentosv2/SAFT/DocumentoExportado/" + IdDoc);
-            var result =_WS.GET_Geral<bool>();
-            return result;
+            return _WS.GET_Geral<bool>();
         }
 
 
@@ -2403,8 +2398,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             // The double slash is part of the route sent to the server.
             WsService _WS = new WsService(DadosAcesso, "api/Primavera/Documentosv4/Vendas/TipoAutoLiquidacao//" + TipoDoc);
-            var result = _WS.GET_Geral<string>();
-            return result;
+            return _WS.GET_Geral<string>();
         }
 
         /// <summary>
