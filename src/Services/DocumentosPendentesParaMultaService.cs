@@ -75,7 +75,7 @@ namespace Faturacao.Services
 
 
                     // Zero means no configured day range matched, so no fine is listed.
-                    if (dado.Multa == (decimal)0) continue;
+                    if (dado.Multa == 0) continue;
                     
                     double Multa = 0;
                     if (dado.ByMontante)

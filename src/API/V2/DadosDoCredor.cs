@@ -20,7 +20,7 @@ namespace Faturacao.API.V2
         {
             using (SisoDb.ISession dbSession = DB.GetSession())
             {
-                return (DadosCredor)dbSession.GetById<DadosCredor>((int)id);
+                return dbSession.GetById<DadosCredor>(id);
             }
         }
 
