@@ -59,8 +59,7 @@ namespace Faturacao.Services
                 var conf = new FuncionarioPermissoes();
                 conf.FK_Funcionario = funcionario.PK_Funcionario;
 
-                // FindAll already returns a list; ToList only makes a second copy.
-                var permissoesEncontradas = permissoes.FindAll(x => x.FK_Func == funcionario.PK_Funcionario).ToList();
+                var permissoesEncontradas = permissoes.FindAll(x => x.FK_Func == funcionario.PK_Funcionario);
 
                 conf.Permissoes = this.PermissoesFuncionario(funcionario, permissoesEncontradas);
                 conf.Nome = funcionario.Nome;
