@@ -27,9 +27,7 @@ namespace Faturacao.DBASE
 		{
 			using (IDbConnection dbConn = DBFactory.Open())
 			{
-				var result = dbConn.Select<T>();
-
-				return result;
+				return dbConn.Select<T>();
 			}
 		}
 
@@ -37,9 +35,7 @@ namespace Faturacao.DBASE
 		{
 			using (IDbConnection dbConn = DBFactory.Open())
 			{
-				var result = dbConn.Save<T>(entity, Utilizador);
-
-				return result;
+				return dbConn.Save<T>(entity, Utilizador);
 			}
 		}
 

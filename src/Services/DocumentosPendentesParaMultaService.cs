@@ -247,8 +247,7 @@ namespace Faturacao.Services
                 else
                 {
                     // Stored as a percentage and turned into a fraction: 5 becomes 0.05.
-                    decimal Per = Taxa.Taxa / 100;
-                    multa.Multa = Per;
+                    multa.Multa = Taxa.Taxa / 100;
                     multa.ByMontante = false;
                 }
 
@@ -264,8 +263,7 @@ namespace Faturacao.Services
                 }
                 else
                 {
-                    decimal Per = Taxa.Taxa / 100;
-                    multa.Multa = Per;
+                    multa.Multa = Taxa.Taxa / 100;
                     multa.ByMontante = false;
                 }
                 return Tuple.Create(dias, multa);

@@ -78,8 +78,7 @@ namespace Faturacao.Services
                     var par1 = new string(refe.Take(3).ToArray());
                     var par2 = new string(refe.Skip(3).Take(3).ToArray());
                     var par3 = new string(refe.Skip(6).Take(3).ToArray());
-                    var correct = String.Join(" ", par1, par2, par3);
-                    pag.Referencia = correct;
+                    pag.Referencia = String.Join(" ", par1, par2, par3);
                 }
 
             }
@@ -163,8 +162,7 @@ namespace Faturacao.Services
                     var par1 = new string(refe.Take(3).ToArray());
                     var par2 = new string(refe.Skip(3).Take(3).ToArray());
                     var par3 = new string(refe.Skip(6).Take(3).ToArray());
-                    var correct = String.Join(" ", par1, par2, par3);
-                    pag.Referencia = correct;
+                    pag.Referencia = String.Join(" ", par1, par2, par3);
                 }
             }
             var referencias = listaPagamentos.Select(x => x.Referencia);

@@ -41,9 +41,7 @@ namespace Faturacao.API.V1
             {
                 // Returns null when the document has no notes; with several matches only the first
                 // is returned.
-                ExternalServices.Domain.DocumentoObservacoes docObs = 	
-					dbSession.Query<ExternalServices.Domain.DocumentoObservacoes>().Where(x => x.IdDoc == IdDoc).ToList().DefaultIfEmpty().FirstOrDefault();
-                return docObs;
+                return dbSession.Query<ExternalServices.Domain.DocumentoObservacoes>().Where(x => x.IdDoc == IdDoc).ToList().DefaultIfEmpty().FirstOrDefault();
             }
 		}
 		

@@ -292,9 +292,7 @@ namespace Faturacao.API.V1
             string MsgErro = "";
             // The error message from the service is thrown away, so a failure shows up only as
             // whatever list comes back.
-            var LstSerie = WsDoc.GetSeriesTipoDOC(out MsgErro);
-
-            return LstSerie;
+            return WsDoc.GetSeriesTipoDOC(out MsgErro);
         }
 
         /// <summary>
@@ -324,9 +322,7 @@ namespace Faturacao.API.V1
             AcessoServico WSAcess = Get(1);
             WsFaturacaoDocumentosV2 WsDoc = new WsFaturacaoDocumentosV2(WSAcess);
             string MsgErro = "";
-            var LstSerie = WsDoc.GetSeriesTipoDOCRE(out MsgErro);
-
-            return LstSerie;
+            return WsDoc.GetSeriesTipoDOCRE(out MsgErro);
         }
 
         /// <summary>

@@ -72,8 +72,7 @@ namespace Faturacao.API.V1
         {
             using (SisoDb.ISession dbSession = DB.GetSession())
             {
-                Artigos A = dbSession.GetById<Artigos>(IdProduto);
-                return A;
+                return dbSession.GetById<Artigos>(IdProduto);
             }
 
 
@@ -85,8 +84,7 @@ namespace Faturacao.API.V1
             {
                 // When several articles share the reference, only the first one found is returned;
                 // null when none matches.
-                Artigos A = dbSession.Query<Artigos>().Where(x => x.Referencia == referencia).FirstOrDefault();
-                return A;
+                return dbSession.Query<Artigos>().Where(x => x.Referencia == referencia).FirstOrDefault();
             }
 
         }
@@ -95,8 +93,7 @@ namespace Faturacao.API.V1
         {
             List<Artigos> glob = Get(ApenasAtivos);
             // ToDictionary throws on a repeated Id or key.
-            Dictionary<int, Artigos> D = glob.ToDictionary(key => key.Id, v => v);
-            return D;
+            return glob.ToDictionary(key => key.Id, v => v);
         }
 
         public Dictionary<string, Artigos> GetDcArtigosReferencia(bool ApenasAtivos)
@@ -104,8 +101,7 @@ namespace Faturacao.API.V1
             List<Artigos> glob = Get(ApenasAtivos);
             // Throws when two articles share a Referencia or one has a null Referencia, so
             // duplicates must be kept out on save.
-            Dictionary<string, Artigos> D = glob.ToDictionary(key => key.Referencia, v => v);
-            return D;
+            return glob.ToDictionary(key => key.Referencia, v => v);
         }
 
 

@@ -29,8 +29,7 @@ namespace Faturacao.API.V2
         {
             using (var Db = DB.GetSession())
             {
-                Mandatos Man = Db.GetById<Mandatos>(id);
-                return Man;
+                return Db.GetById<Mandatos>(id);
             }
         }
 
@@ -41,8 +40,7 @@ namespace Faturacao.API.V2
         {
             using (var Db = DB.GetSession())
             {
-                List<Mandatos> LstMan = Db.Query<Mandatos>().ToList();
-                return LstMan;
+                return Db.Query<Mandatos>().ToList();
             }
         }
 
@@ -113,10 +111,9 @@ namespace Faturacao.API.V2
         {
             using (var Db = DB.GetSession())
             {
-                List<Mandatos> LstMan = Db.Query<Mandatos>()
+                return Db.Query<Mandatos>()
                     .Where(x => x.NIF == NIF)
                     .ToList();
-                return LstMan;
             }
         }
 

@@ -87,8 +87,7 @@ namespace Faturacao.DBASE.Services.Documentos
                 // The balance is computed before rounding, so it can differ by a cent from the
                 // difference of the rounded debit and credit.
                 ValPendente     = ValRecebido - ValAPagar;
-                var Res = new ContaCorrente(IdentDoc, DataDocumento, Math.Round(ValRecebido, 2, MidpointRounding.AwayFromZero), Math.Round(ValAPagar, 2, MidpointRounding.AwayFromZero), CodEntidade, NIFEntidade, NomeEntidade, Math.Round(ValPendente, 2, MidpointRounding.AwayFromZero), ModifiedOnExternal);
-            return Res;
+                return new ContaCorrente(IdentDoc, DataDocumento, Math.Round(ValRecebido, 2, MidpointRounding.AwayFromZero), Math.Round(ValAPagar, 2, MidpointRounding.AwayFromZero), CodEntidade, NIFEntidade, NomeEntidade, Math.Round(ValPendente, 2, MidpointRounding.AwayFromZero), ModifiedOnExternal);
         }
 
 
