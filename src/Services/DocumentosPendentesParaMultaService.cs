@@ -58,16 +58,16 @@ namespace Faturacao.Services
                 double Divida = TotalDiv + TotalNC;
                 // The due date is expected as day-month-year separated by dashes; any other shape
                 // skips the document with no fine.
-                var A = doc.DataVencStr.Split(new char[] { '-' });
+                var PartesData = doc.DataVencStr.Split(new char[] { '-' });
 
-                if (A.Length == 3)
+                if (PartesData.Length == 3)
                 {
                     // A part that fails to parse stays 0, and the DateTime constructor then throws
                     // for the whole listing.
                     int dia, mes, ano = 0;
-                    int.TryParse(A[0], out dia);
-                    int.TryParse(A[1], out mes);
-                    int.TryParse(A[2], out ano);
+                    int.TryParse(PartesData[0], out dia);
+                    int.TryParse(PartesData[1], out mes);
+                    int.TryParse(PartesData[2], out ano);
                     DateTime Dataaux = new DateTime(ano, mes, dia);
                     var Dias = GetMulta(Dataaux, Multas);
                     int DiasAtraso = Dias.Item1;
@@ -176,12 +176,12 @@ namespace Faturacao.Services
                 // earlier fines stay issued.
                 if (Result.Success && Result.Dados != null)
                 {
-                    var Doc2 = Result.Dados.TipoDocumento + " " + Result.Dados.Serie + "/" + Result.Dados.Numero;
+                    var DocGerado = Result.Dados.TipoDocumento + " " + Result.Dados.Serie + "/" + Result.Dados.Numero;
                     Result.Dados.NifResponsavel = doc.Nif;
                     Result.Dados.DocGuid = Documento.DocGuid;
                     Resultado.Add(new ResultadoOperacao()
                     {
-                        Mensagem = $" Multa referente ao documento {doc.Doc} gerada com sucesso {Doc2}",
+                        Mensagem = $" Multa referente ao documento {doc.Doc} gerada com sucesso {DocGerado}",
                         Sucesso = true
                         
                     });

@@ -20,29 +20,29 @@ namespace Faturacao.API.V1
         /// </summary>
         public int Save(ArtigoExterno A)
         {
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                if (x.Exists<ArtigoExterno>(A.Id))
-                    x.Update(A);
+                if (db.Exists<ArtigoExterno>(A.Id))
+                    db.Update(A);
                 else
-                    x.Insert(A);
+                    db.Insert(A);
                 return A.Id;
             }
         }
 
         public List<ArtigoExterno> Get()
         {
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                return x.Query<ArtigoExterno>().ToList().ToList();
+                return db.Query<ArtigoExterno>().ToList().ToList();
             }
         }
 
         public ArtigoExterno Get(int IdProduto)
         {
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                return x.GetById<ArtigoExterno>(IdProduto);
+                return db.GetById<ArtigoExterno>(IdProduto);
             }
         }
 
@@ -56,17 +56,17 @@ namespace Faturacao.API.V1
 
         public void Delete(int IdProduto)
         {
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                x.DeleteById<ArtigoExterno>(IdProduto);
+                db.DeleteById<ArtigoExterno>(IdProduto);
             }
         }
 
         public void Delete(ArtigoExterno A)
         {
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                x.DeleteById<ArtigoExterno>(A.Id);
+                db.DeleteById<ArtigoExterno>(A.Id);
             }
         }
 
@@ -77,9 +77,9 @@ namespace Faturacao.API.V1
         public bool ExisteArtigoReferencia(int IdProduto, string Referencia)
         {
             bool Ret = false;
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                Ret = x.Query<ArtigoExterno>().Where(t => t.Referencia == Referencia && t.Id != IdProduto).Count() > 0;
+                Ret = db.Query<ArtigoExterno>().Where(t => t.Referencia == Referencia && t.Id != IdProduto).Count() > 0;
             }
             return Ret;
         }
@@ -99,9 +99,9 @@ namespace Faturacao.API.V1
         /// </summary>
         public void ClearTable()
         {
-            using (var x = DB.GetSession())
+            using (var db = DB.GetSession())
             {
-                x.Clear<ArtigoExterno>();
+                db.Clear<ArtigoExterno>();
             }
         }
 

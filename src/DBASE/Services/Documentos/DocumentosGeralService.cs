@@ -15,19 +15,19 @@ namespace Faturacao.DBASE.Services.Documentos
         public List<ContaCorrente> GetContaCorrente(AcessoServico DadosAcesso)
         {
             var Res = new List<ContaCorrente>();
-            var Dc = new DocumentosVendaService();
+            var ServicoVenda = new DocumentosVendaService();
             //Documentos de Venda
-            var ltDv = Dc.GetDocumentos();
+            var ltDv = ServicoVenda.GetDocumentos();
             Res.AddRange(CriaLinhasContaCorrente(ltDv));
 
             //Documentos de liquidação
-            var L = new DocumentosLiquidacaoService();
-            var ltLiq = L.GetDocumentos();
+            var ServicoLiquidacao = new DocumentosLiquidacaoService();
+            var ltLiq = ServicoLiquidacao.GetDocumentos();
             Res.AddRange(CriaLinhasContaCorrente(ltLiq));
 
             //Movimentos da CC
-            var MCC = new DocumentosPendentesCCService();
-            var ltPendCC = MCC.GetDocumentos();
+            var ServicoPendentesCC = new DocumentosPendentesCCService();
+            var ltPendCC = ServicoPendentesCC.GetDocumentos();
             // Only this source receives DadosAcesso, because extra debit and credit types from
             // TipoDocsCC apply only to pending documents.
             Res.AddRange(CriaLinhasContaCorrente(ltPendCC, DadosAcesso));
@@ -41,19 +41,19 @@ namespace Faturacao.DBASE.Services.Documentos
         public List<ContaCorrente> GetContaCorrenteAgenda(int IdAgenda, AcessoServico DadosAcesso)
         {
             var Res = new List<ContaCorrente>();
-            var Dc = new DocumentosVendaService();
+            var ServicoVenda = new DocumentosVendaService();
             //Documentos de Venda
-            var ltDv = Dc.GetDocumentosAgenda(IdAgenda);
+            var ltDv = ServicoVenda.GetDocumentosAgenda(IdAgenda);
             Res.AddRange(CriaLinhasContaCorrente(ltDv));
 
             //Documentos de liquidação
-            var L = new DocumentosLiquidacaoService();
-            var ltLiq = L.GetDocumentosAgenda(IdAgenda);
+            var ServicoLiquidacao = new DocumentosLiquidacaoService();
+            var ltLiq = ServicoLiquidacao.GetDocumentosAgenda(IdAgenda);
             Res.AddRange(CriaLinhasContaCorrente(ltLiq));
 
             //Movimentos da CC
-            var MCC = new DocumentosPendentesCCService();
-            var ltPendCC = MCC.GetDocumentosAgenda(IdAgenda);
+            var ServicoPendentesCC = new DocumentosPendentesCCService();
+            var ltPendCC = ServicoPendentesCC.GetDocumentosAgenda(IdAgenda);
             Res.AddRange(CriaLinhasContaCorrente(ltPendCC, DadosAcesso));
 
             return Res.OrderBy(x => x.DataModificacao).ToList();
