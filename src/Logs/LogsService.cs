@@ -50,8 +50,7 @@ namespace Faturacao.Logs
             // Only users who appear in the matching logs are looked up, so the dictionary never
             // lists users without entries in the range.
             IEnumerable<string> ids = new LogDBService().Users(logName, start, ends);
-            var users = PermissoesService.GetUtilizadores(ids, conUsers);
-            return users;
+            return PermissoesService.GetUtilizadores(ids, conUsers);
         }
 
         /// <summary>
