@@ -168,30 +168,30 @@ namespace Faturacao.Logs
                     DateTime maiorData = Envios.Max(o => o.Data);
                     data = new LogDBService().ReadAll(name, maiorData).ToList();
                 }
-                EnvioDeEmail rst;
+                EnvioDeEmail envio;
                 foreach (var item in data)
                 {
-                    rst = item.DataMember.FromJson<EnvioDeEmail>();
+                    envio = item.DataMember.FromJson<EnvioDeEmail>();
                     // The date shown comes from the record's CreatedOn, not from the Data serialized
                     // in the model. This keeps it consistent with the date used above for incremental
                     // reads.
-                    rst.Data = item.CreatedOn; 
-                    rst.IDUser = item.IDUtilizador;
+                    envio.Data = item.CreatedOn; 
+                    envio.IDUser = item.IDUtilizador;
                     // Null or empty Erro, Estado and Documentos are replaced with empty values. Review
                     // screens then never receive nulls for these fields.
-                    if (string.IsNullOrEmpty(rst.Erro))
+                    if (string.IsNullOrEmpty(envio.Erro))
                     {
-                        rst.Erro = "";
+                        envio.Erro = "";
                     }
-                    if (string.IsNullOrEmpty(rst.Estado))
+                    if (string.IsNullOrEmpty(envio.Estado))
                     {
-                        rst.Estado = "";
+                        envio.Estado = "";
                     }
-                    if (rst.Documentos == null)
+                    if (envio.Documentos == null)
                     {
-                        rst.Documentos = new List<EnvioDeEmail.DocsEmail>();
+                        envio.Documentos = new List<EnvioDeEmail.DocsEmail>();
                     }
-                    Envios.Add(rst);
+                    Envios.Add(envio);
                 }
                 // A copy is returned, so later calls do not change the collection the caller holds.
                 return Envios.ToList();
