@@ -344,10 +344,10 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             // Clients are posted in groups of 100, so 250 clients become three requests of 100,
             // 100 and 50.
-            var StaticLst = Utils.GetSplittedList(LstClientes, 100);
+            var lstGrupos = Utils.GetSplittedList(LstClientes, 100);
             var lstDadosClientes = new List<DadosCliente>();
             Msg = "";
-            foreach (var grp in StaticLst)
+            foreach (var grp in lstGrupos)
             {
                 var client = new RestClient(DadosAcesso.WsUrl);
                 var request = new RestRequest("api/Primavera/Clientes/gravar/Lista", Method.POST);
