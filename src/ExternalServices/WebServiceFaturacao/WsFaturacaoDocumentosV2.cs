@@ -609,14 +609,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
 
             // The pending-value cache is cleared before the request, because a receipt changes the
             // balances of the settled documents.
-            lock (SemaforoValorPendente)
-            {
-                if (DicIdDocValorPendente!=null)
-                {
-                    DicIdDocValorPendente.Clear();
-                    DicIdDocValorPendente = null;
-                }
-            }
+            LimpaValoresPendentes();
 
             var client = new RestClient(this.DadosAcesso.WsUrl);
             var request = new RestRequest("api/Primavera/Documentosv2/Recibos/", Method.POST);
@@ -1008,14 +1001,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 return false;
             }
 
-            lock (SemaforoValorPendente)
-            {
-                if (DicIdDocValorPendente != null)
-                {
-                    DicIdDocValorPendente.Clear();
-                    DicIdDocValorPendente = null;
-                }
-            }
+            LimpaValoresPendentes();
 
             Doc.TipoDocumento = tipoDocFinal;
 
@@ -1068,14 +1054,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
         public APIResponse<Documento> EstornarRecibo(DocumentoLiquidacao Doc)
         {
 
-            lock (SemaforoValorPendente)
-            {
-                if (DicIdDocValorPendente != null)
-                {
-                    DicIdDocValorPendente.Clear();
-                    DicIdDocValorPendente = null;
-                }
-            }
+            LimpaValoresPendentes();
 
             var uri = "api/Primavera/Documentosv2/Recibos/estornar";
             // This request object is never sent; WsService issues the call.
@@ -1096,14 +1075,7 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
                 return false;
             }
 
-            lock (SemaforoValorPendente)
-            {
-                if (DicIdDocValorPendente != null)
-                {
-                    DicIdDocValorPendente.Clear();
-                    DicIdDocValorPendente = null;
-                }
-            }
+            LimpaValoresPendentes();
 
             var client = new RestClient(this.DadosAcesso.WsUrl);
             var request = new RestRequest("api/Primavera/Documentosv2/Documentos/Anula", Method.POST);
@@ -1702,6 +1674,19 @@ namespace Faturacao.ExternalServices.WebServiceFaturacao
         /// </summary>
         private static Dictionary<string, ValorPendente> DicIdDocValorPendente;
         private static readonly object SemaforoValorPendente = new object();
+
+        static void LimpaValoresPendentes()
+        {
+            lock (SemaforoValorPendente)
+            {
+                if (DicIdDocValorPendente != null)
+                {
+                    DicIdDocValorPendente.Clear();
+                    DicIdDocValorPendente = null;
+                }
+            }
+        }
+
         /// <summary>
         /// Returns pending values for the given document ids. Unless ForceReload is set, cached ids
         /// are answered from the static cache, and only the ids not yet cached are sent to the
